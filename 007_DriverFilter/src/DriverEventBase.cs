@@ -1,0 +1,781 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Runtime.InteropServices;
+using System.Globalization;
+using DriverFilter.CommonTypes;
+
+abstract class DriverEventBase
+{
+    internal bool IsDeleteRequested = false;
+    internal bool AllowCreate = true;
+
+    protected int ProcessId;
+    protected int RequestType;
+    protected int SessionId;
+    protected DeviceType DeviceKind;
+    protected int VolumeFlags;
+    protected long VolumeSize;
+    protected DateTime Timestamp;
+    protected int UnixTime;
+    protected System.Security.Principal.SecurityIdentifier UserSid;
+    protected string ImagePath;
+    protected string RawPayload;
+    protected string Owner;
+    protected string Account;
+    protected List<string> Tags = new List<string>();
+    protected EventId EventKind;
+    protected bool Faulted;
+    protected string DevicePath;
+    protected int PathLength;
+    protected string NormalizedPath;
+    protected bool ReadOnlyFlag;
+    protected long Attributes;
+    protected bool IsSystem;
+    protected int Priority;
+    protected int SequenceNumber;
+    protected static int GlobalSequence;
+
+
+    /// <summary>
+    /// Reads one native event record. The fixed header sits at the start of the buffer, and the
+    /// type-specific payload follows it directly. Any exception is caught and logged, and the
+    /// instance is then marked Faulted rather than thrown, so callers must check IsFaulted() before
+    /// trusting the fields.
+    /// </summary>
+    internal DriverEventBase(IntPtr eventBuffer)
+    {
+        try
+        {
+            ProtocolConstants.Messages.EventHeader header = (ProtocolConstants.Messages.EventHeader)Marshal.PtrToStructure(eventBuffer, typeof(ProtocolConstants.Messages.EventHeader));
+            ProcessId = header.mf;
+            // Interlocked keeps sequence numbers unique when several events are built on different
+            // threads at once. The first event gets 1.
+            SequenceNumber = System.Threading.Interlocked.Increment(ref GlobalSequence);
+            RequestType = header.mg;
+            SessionId = header.me;
+
+            // The integrity flags are only reported when logging is enabled. They do not stop the
+            // record from being read.
+            if (Logger.aau())
+            {
+                if (header.mn.nh != 0)
+                {
+                    String tmpEvent = "tmpEvent";
+                    String description = "Deserialize BaseEvent. Hash checksum error: " + Utilities.qs(header.mn.nh, header.mn.ni);
+                    Logger.aax(tmpEvent, description + FormatStatus());
+                }
+
+                if (header.mn.nj != 0)
+                {
+                    String tmpEvent = "tmpEvent";
+                    String description = "Deserialize BaseEvent. Hash of strings error: " + Utilities.qs(header.mn.nj, header.mn.nk);
+                    Logger.aax(tmpEvent, description + FormatStatus());
+                }
+
+                if (header.mn.nf != 0)
+                {
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash last event error: " + Utilities.qs(header.mn.nf, header.mn.ng) + FormatStatus());
+                }
+
+                if (header.mn.nl != 0)
+                {
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum deserialized strings error: " + Utilities.qs(header.mn.nl, header.mn.nm) + FormatStatus());
+                }
+
+                if (header.mn.nn != 0)
+                {
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash strings xxx error: " + Utilities.qs(header.mn.nn, header.mn.no) + FormatStatus());
+                }
+            }
+
+            AuditWriter.wo(header.mo.nq);
+
+            AuditWriter.wn(header.mo.np);
+            AuditWriter.wq(header.mo.ns);
+            AuditWriter.wr(header.mo.nt);
+            AuditWriter.wu(header.mo.nw);
+            AuditWriter.wv(header.mo.nx);
+            AuditWriter.ws(header.mo.nu);
+            AuditWriter.wt(header.mo.nv);
+            AuditWriter.wp(header.mo.nr);
+
+            AuditWriter.wm(header.mo.ny);
+            AuditWriter.wl(header.mo.oa);
+            AuditWriter.wk(header.mo.nz);
+            AuditWriter.wj(header.mo.oc);
+            AuditWriter.wg(header.mo.oe);
+            AuditWriter.wi(header.mo.ob);
+            AuditWriter.wh(header.mo.of);
+            AuditWriter.wf(header.mo.od);
+            AuditWriter.wc(header.mo.oh);
+            AuditWriter.vz(header.mo.og);
+            AuditWriter.we(header.mo.oj);
+            AuditWriter.wd(header.mo.oi);
+            AuditWriter.vx(header.mo.ok);
+            AuditWriter.vy(header.mo.ol);
+            AuditWriter.vb(header.mo.om);
+            AuditWriter.vc(header.mo.oo);
+            AuditWriter.vd(header.mo.op);
+            AuditWriter.ve(header.mo.oq);
+            AuditWriter.vf(header.mo.os);
+            AuditWriter.vg(header.mo.ot);
+            AuditWriter.vh(header.mo.ou);
+            AuditWriter.vi(header.mo.ov);
+            AuditWriter.vj(header.mo.ow);
+            AuditWriter.vk(header.mo.ox);
+            AuditWriter.vl(header.mo.oy);
+            AuditWriter.vm(header.mo.oz);
+            AuditWriter.vn(header.mo.pa);
+            AuditWriter.vo(header.mo.pb);
+            AuditWriter.vp(header.mo.pc);
+            AuditWriter.vq(header.mo.pd);
+            AuditWriter.vr(header.mo.pe);
+            AuditWriter.vs(header.mo.pf);
+            AuditWriter.vt(header.mo.pg);
+            AuditWriter.vu(header.mo.ph);
+            AuditWriter.vv(header.mo.pi);
+            AuditWriter.vw(header.mo.pj);
+
+            AuditWriter.ut(header.mo.pk);
+            AuditWriter.uu(header.mo.pl);
+            AuditWriter.uv(header.mo.pm);
+            AuditWriter.uw(header.mo.pn);
+            AuditWriter.ux(header.mo.po);
+            AuditWriter.uy(header.mo.pp);
+            AuditWriter.uz(header.mo.pq);
+            AuditWriter.va(header.mo.pr);
+
+            AuditWriter.us(true);
+            AuditWriter.uq();
+
+            // The payload begins immediately after the marshalled header size.
+            IntPtr ptrSub = new IntPtr(eventBuffer.ToInt64() + Marshal.SizeOf(typeof(ProtocolConstants.Messages.EventHeader)));
+
+            IntPtr ptrTmpStr = new IntPtr(eventBuffer.ToInt64() + ProtocolConstants.v.ac.Offsets.il);
+
+            // Type 2 is split by the py flag: zero means a local disk, any other value means
+            // removable. Unlisted types map to Unknown.
+            switch (header.mh.px)
+            {
+                case 3:
+                    DeviceKind = DeviceType.Network;
+                    break;
+                case 4:
+                    DeviceKind = DeviceType.Optical;
+                    break;
+                case 2:
+                    if (header.mh.py == 0)
+                    {
+                        DeviceKind = DeviceType.Local;
+                    }
+                    else
+                    {
+                        DeviceKind = DeviceType.Removable;
+                    }
+                    break;
+                default:
+                    DeviceKind = DeviceType.Unknown;
+                    break;
+            }
+
+            VolumeFlags = header.mk.ps;
+            VolumeSize = header.mk.pt;
+            UnixTime = header.mi.mt;
+
+            IntPtr IntptrFilePath1 = new IntPtr(eventBuffer.ToInt64() + ProtocolConstants.v.ac.Offsets.ik);
+
+            // The path string is read only when the deserialized-strings check (nl) reports no
+            // error. Otherwise DevicePath stays null and the getters fall back to the placeholder.
+            if (header.mn.nl == 0)
+            {
+
+                // nb is a byte count and the string is UTF-16, so halving it gives characters. For
+                // example, nb = 20 gives 10 characters. A single byte (nb = 1) also rounds to zero
+                // and is skipped.
+                if (header.ml.nb / 2 != 0)
+                {
+                    DevicePath = Marshal.PtrToStringUni(IntptrFilePath1, header.ml.nb / 2);
+
+
+                    // Values of three characters or fewer are left alone, so a root such as "C:\"
+                    // keeps its backslash. "C:\dir\" becomes "C:\dir".
+                    if (DevicePath.Length > 3)
+                    {
+                        DevicePath = DevicePath.TrimEnd(new[] { '\\' });
+                    }
+
+
+                    // PathLength is the length of the drive prefix within DevicePath. It is kept
+                    // only when it fits inside the trimmed string. Otherwise it stays 0, which
+                    // GetNormalizedPath treats as unresolvable.
+                    if (header.ml.nc <= DevicePath.Length)
+                    {
+                        PathLength = header.ml.nc;
+                    }
+
+                }
+            }
+            else
+            {
+                if (Logger.aau())
+                {
+                    if (RequestType == 1 || RequestType == 15 || RequestType == 14)
+                    {
+                        String str = Marshal.PtrToStringUni(IntptrFilePath1, header.ml.nb / 2);
+
+                        Logger.aax("tmpEvent", "Tamper error! FileURL string:" + str + "   URL hash: " + header.ml.nb.ToString(CultureInfo.InvariantCulture) + "   " + FormatStatus());
+                    }
+                }
+
+            }
+
+            if (header.mm.pw != 0)
+            {
+                ReadOnlyFlag = true;
+            }
+
+            if (header.mm.pu != 0)
+            {
+                IsSystem = true;
+            }
+
+            Attributes = header.mm.pv;
+
+            //prevent from DateTime ex
+            try
+            {
+                Timestamp = new DateTime(header.mi.mu,
+                              header.mi.mv,
+                              header.mi.mw,
+                              header.mi.mx,
+                              header.mi.my,
+                              header.mi.mz,
+                              header.mi.na);
+            }
+            catch (Exception ex)
+            {
+                Logger.aax("tmpEvent", "Deserialize BaseEvent. Wrong datetime: " + ex.ToString() + FormatStatus());
+                Timestamp = DateTime.Now;
+            }
+
+            // This must run before GetAccount and GetOwner, which look up by the same SessionId.
+            UserLookup.rm(SessionId);
+
+
+            //prevent from exceptions
+            try
+            {
+                // 128 characters is 256 bytes of UTF-16. Anything longer is logged, and abj is not
+                // called.
+                int MaxLenAllowed = 128;
+                int currLen = header.mj.mp / 2;
+                if (currLen > MaxLenAllowed)
+                {
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Unable to get file path. PathLen is too big: " + (header.mj.mp / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
+                }
+                else
+                {
+                    // With a zero length, RawPayload stays null but is still passed to abj.
+                    if (header.mj.mp / 2 != 0)
+                    {
+                        RawPayload = Marshal.PtrToStringUni(ptrTmpStr, header.mj.mp / 2);
+                    }
+                    PathResolver.abj(RawPayload);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.aax("tmpEvent", "Deserialize BaseEvent. Unable to get file path. Error: " + ex.ToString() + FormatStatus());
+            }
+
+
+            try
+            {
+                // This is a virtual call made from the base constructor. It runs before any
+                // derived constructor body and before derived field initializers that depend on
+                // constructor arguments, so HandlePayload must not rely on state the derived
+                // constructor sets up.
+                HandlePayload(ptrSub);
+            }
+            catch (Exception ex)
+            {
+                Logger.aax("tmpEvent", "Deserialize BaseEvent. Unable to SpecificDeserialize. Error: " + ex.ToString() + FormatStatus());
+
+                Faulted = true;
+            }
+
+        }
+        catch (Exception ex)
+        {
+            Logger.aax("tmpEvent", "Deserialize BaseEvent. General error: " + ex.ToString() + FormatStatus());
+
+            Faulted = true;
+        }
+    }
+
+    protected abstract void HandlePayload(IntPtr payload);
+
+    internal int GetProcessId()
+    {
+        return ProcessId;
+    }
+
+    internal int GetSequenceNumber()
+    {
+        return SequenceNumber;
+    }
+
+    internal int GetRequestType()
+    {
+        return RequestType;
+    }
+
+    internal int GetPriority()
+    {
+        return Priority;
+    }
+
+    /// <summary>
+    /// The lookup is cached. An empty or null result is not cached, so it is retried on each call.
+    /// </summary>
+    internal string GetImagePath()
+    {
+        if (string.IsNullOrEmpty(ImagePath))
+        {
+            ImagePath = PathResolver.abk(RawPayload);
+        }
+        return ImagePath;
+    }
+
+    internal System.Security.Principal.SecurityIdentifier GetUserSid()
+    {
+        if (UserSid == null)
+        {
+            UserSid = PathResolver.abl(RawPayload);
+        }
+        return UserSid;
+    }
+
+    internal string GetAccount()
+    {
+        if (string.IsNullOrEmpty(Account))
+        {
+            Account = UserLookup.rn(SessionId);
+        }
+        return Account;
+    }
+
+    internal string GetOwner()
+    {
+        if (string.IsNullOrEmpty(Owner))
+        {
+            Owner = UserLookup.ro(SessionId);
+        }
+        return Owner;
+    }
+
+    internal bool IsReadOnly()
+    {
+        return ReadOnlyFlag;
+    }
+
+    /// <summary>
+    /// Stores the placeholder into DevicePath itself. After this call DevicePath is never empty,
+    /// but PathLength is still 0 in that case, so GetNormalizedPath also yields the placeholder.
+    /// </summary>
+    internal string GetDevicePath()
+    {
+        if ( string.IsNullOrEmpty(DevicePath))
+        {
+            DevicePath = "!#GETFROMDISK_PROCESSUNAVAILABLE#!";
+        }
+
+        return DevicePath;
+    }
+
+    /// <summary>
+    /// Splits DevicePath at PathLength, converts only the drive prefix and appends the rest
+    /// unchanged. Every failure path caches the placeholder, so conversion is attempted at most
+    /// once.
+    /// </summary>
+    internal string GetNormalizedPath()
+    {
+        if (!string.IsNullOrEmpty(NormalizedPath))
+        {
+            return NormalizedPath;
+        }
+        else
+        {
+            if (!string.IsNullOrEmpty(DevicePath))
+            {
+                if (PathLength > 0)
+                {
+                    String hardDrive = DevicePath.Substring(0, PathLength);
+                    String restPath = DevicePath.Remove(0, PathLength);
+
+                    String hardDriveNew = null;
+
+                    string convertError = PathSplitter.fe(out hardDriveNew, hardDrive);
+
+                    if (!string.IsNullOrEmpty(convertError))
+                    {
+                        Logger.aax("tmpEvent", "Unable to convert HardDrive " + convertError);
+                        NormalizedPath = "!#GETFROMDISK_PROCESSUNAVAILABLE#!"; //fallback
+                    }
+                    else
+                    {
+                        NormalizedPath = hardDriveNew + restPath;
+                    }
+
+                }
+                else
+                {
+                    NormalizedPath = "!#GETFROMDISK_PROCESSUNAVAILABLE#!"; //fallback
+                }
+
+            }
+            else
+            {
+                NormalizedPath = "!#GETFROMDISK_PROCESSUNAVAILABLE#!"; //fallback
+            }
+        }
+        return NormalizedPath;
+    }
+
+    internal bool IsFaulted()
+    {
+        return Faulted;
+    }
+
+    internal EventId GetEventKind()
+    {
+        return EventKind;
+    }
+
+    internal DeviceType GetDeviceKind()
+    {
+        return DeviceKind;
+    }
+
+    /// <summary>
+    /// This only turns a "passed" kind into its "blocked" counterpart. Passing false, or calling it
+    /// on any other kind, leaves EventKind unchanged. It must be called before Describe, because
+    /// Describe may already have remapped the kind to a Delete or Create value.
+    /// </summary>
+    internal void SetBlockedState(bool blocked)
+    {
+        if (blocked)
+        {
+            switch (EventKind)
+            {
+                case EventId.WritePassed:
+                    EventKind = EventId.WriteBlocked;
+                    break;
+
+                case EventId.ReadPassed:
+                    EventKind = EventId.ReadBlocked;
+                    break;
+
+                case EventId.ReadWritePassed:
+                    EventKind = EventId.ReadWriteBlocked;
+                    break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Replaces each delimiter used in the log line with its character code in hex, so values
+    /// cannot break the field structure. For example, "a;b" becomes "a3Bb" and "\n" becomes "A". A
+    /// null value throws, and Describe then returns an empty string.
+    /// </summary>
+    static string EscapeValue(string value)
+    {
+        string escaped;
+        escaped = value.Replace("^", string.Format(CultureInfo.InvariantCulture, "{0:X}", 94).Replace(' ', '0'));
+        escaped = escaped.Replace("#", string.Format(CultureInfo.InvariantCulture, "{0:X}", 35).Replace(' ', '0'));
+        escaped = escaped.Replace("~", string.Format(CultureInfo.InvariantCulture, "{0:X}", 126).Replace(' ', '0'));
+        escaped = escaped.Replace(";", string.Format(CultureInfo.InvariantCulture, "{0:X}", 59).Replace(' ', '0'));
+        escaped = escaped.Replace(":", string.Format(CultureInfo.InvariantCulture, "{0:X}", 58).Replace(' ', '0'));
+        escaped = escaped.Replace("\r", string.Format(CultureInfo.InvariantCulture, "{0:X}", 13).Replace(' ', '0'));
+        escaped = escaped.Replace("\n", string.Format(CultureInfo.InvariantCulture, "{0:X}", 10).Replace(' ', '0'));
+
+        return escaped;
+    }
+
+    /// <summary>
+    /// Builds one log record in the form
+    /// [^pid.seq#]D:...,E:...,p:...,U:...,[T:...,]S:...,PP:...,P:...,FP:...,I4:...,# and returns an
+    /// empty string on any error. It changes EventKind and may set UnixTime and the lazily cached
+    /// fields, so calling it twice can give a different E value.
+    /// </summary>
+    internal string Describe()
+    {
+        try
+        {
+            string deviceCode = String.Empty;
+
+            //EventType 
+            switch (DeviceKind)
+            {
+                case DeviceType.Local:
+                    deviceCode = "D0";
+                    break;
+                case DeviceType.Removable:
+                    deviceCode = "DR";
+                    break;
+                case DeviceType.Network:
+                    deviceCode = "DN";
+                    break;
+                case DeviceType.Optical:
+                    deviceCode = "DC";
+                    break;
+                default:
+                    deviceCode = "FS";
+                    break;
+            }
+
+
+            StringBuilder builder = new StringBuilder();
+
+
+            //Header
+            if (AuditWriter.ui())
+            {
+                // The process id is written in hex and the sequence number in decimal. For
+                // example, pid 1234 and sequence 7 give "^4D2.7#".
+                builder.Append(string.Format(CultureInfo.InvariantCulture, "^{0:X}.{1}#", ProcessId, SequenceNumber));
+            }
+
+            // Two-digit zero padding is used, so month 3 becomes "03" and millisecond 5 becomes
+            // "05". Milliseconds of 100 or more print three digits, so that field does not have a
+            // fixed width.
+            builder.Append(string.Format(CultureInfo.InvariantCulture,
+                                    "D:{0:00}{1:00}{2:00}T{3:00}{4:00}{5:00}.{6:00},",
+                                    Timestamp.Year,
+                                    Timestamp.Month,
+                                    Timestamp.Day,
+                                    Timestamp.Hour,
+                                    Timestamp.Minute,
+                                    Timestamp.Second,
+                                    Timestamp.Millisecond));
+
+
+            if (FeatureFlags.zp())
+            {
+                // A zero from the driver is replaced with the current UTC seconds since the epoch.
+                // The value is stored in the field, so later calls reuse it.
+                if (UnixTime == 0)
+                {
+                    UnixTime = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+                }
+
+
+                builder.Append(string.Format(CultureInfo.InvariantCulture,
+                                    "UnixTime:{0:0},",
+                                    UnixTime));
+            }
+
+
+            builder.Append("E:");
+
+            // In each group the create check runs after the delete check. When both apply, the
+            // Create kind wins.
+            if (EventKind == EventId.WriteBlocked)
+            {
+
+                if (IsDeleteRequested)
+                {
+                    EventKind = EventId.DeleteBlocked;
+                }
+
+                if (!AllowCreate)
+                {
+                    EventKind = EventId.CreateBlocked;
+                }
+
+            }
+
+            if (EventKind == EventId.WritePassed)
+            {
+
+                if (IsDeleteRequested)
+                {
+                    EventKind = EventId.DeleteAllowed;
+                }
+
+                if (!AllowCreate)
+                {
+                    EventKind = EventId.CreateAllowed;
+                }
+            }
+
+            if (EventKind == EventId.ReadBlocked)
+            {
+                if (IsDeleteRequested)
+                {
+                    EventKind = EventId.DeleteBlocked;
+                }
+
+                if (!AllowCreate)
+                {
+                    EventKind = EventId.CreateBlocked;
+                }
+            }
+
+            if (EventKind == EventId.ReadPassed)
+            {
+                if (IsDeleteRequested)
+                {
+                    EventKind = EventId.DeleteAllowed;
+                }
+
+                if (!AllowCreate)
+                {
+                    EventKind = EventId.CreateAllowed;
+                }
+            }
+            if (EventKind == EventId.ReadWriteBlocked)
+            {
+                if (IsDeleteRequested)
+                {
+                    EventKind = EventId.DeleteBlocked;
+                }
+
+                if (!AllowCreate)
+                {
+                    EventKind = EventId.CreateBlocked;
+                }
+            }
+
+            if (EventKind == EventId.ReadWritePassed)
+            {
+                if (IsDeleteRequested)
+                {
+                    EventKind = EventId.DeleteAllowed;
+                }
+
+                if (!AllowCreate)
+                {
+                    EventKind = EventId.CreateAllowed;
+                }
+            }
+
+            // The numeric value of the enum is written, not its name.
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "{0:D},", (short)EventKind));
+
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "p:{0},", EscapeValue(ProcessInfo.aba())));
+
+            String pptr = "!#GETFROMDISK_PROCESSUNAVAILABLE#!";
+
+            // The SID is cached after the first non-null lookup. A null result falls back to the
+            // placeholder text.
+            if (GetUserSid() != null)
+            {
+                pptr = GetUserSid().Value;
+            }
+
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "U:{0},", EscapeValue(pptr)));
+
+            if (FeatureFlags.zr())
+            {
+                if (ConfigValidator.qz())
+                {
+                    // Only one or two backslash-separated parts are written. A path with three or
+                    // more parts adds no T or DEPATH field at all.
+                    String[] spl = GetImagePath().Split('\\');
+                    if (spl.Length == 2)
+                    {
+                        builder.Append(string.Format(CultureInfo.InvariantCulture, "T:{0},", EscapeValue(spl[1])));
+                        builder.Append(string.Format(CultureInfo.InvariantCulture, "DEPATH:{0},", EscapeValue(spl[0])));
+                    }
+                    if (spl.Length == 1)
+                    {
+                        builder.Append(string.Format(CultureInfo.InvariantCulture, "T:{0},", EscapeValue(spl[0])));
+                    }
+                }
+                else
+                {
+                    builder.Append(string.Format(CultureInfo.InvariantCulture, "T:{0},", EscapeValue(GetImagePath())));
+                }
+
+            }
+
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "S:{0},", EscapeValue(GetOwner())));
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "PP:{0},", EscapeValue(deviceCode)));
+
+            // A feature flag chooses between the drive-converted path and the raw device path.
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "P:{0},", EscapeValue(FeatureFlags.zt() ? GetNormalizedPath() : GetDevicePath())));
+
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "FP:{0},", IsReadOnly() ? 1 : 0));
+
+            for (int i = 0; i < Tags.Count; i++)
+            {
+                // Tag field numbering starts at I4, so the first tag is I4 and the second is I5.
+                builder.Append(String.Format(CultureInfo.InvariantCulture, @"I{0}:{1},", i + 4, EscapeValue(Tags[i])));
+            }
+
+            builder.Append("#");
+
+            return builder.ToString();
+        }
+        catch(Exception ex)
+        {
+            Logger.aax("tmpEvent", "Serialize Event. Error:" + ex.ToString() + FormatStatus());
+
+            return string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// Suffix for integrity and error log messages. Request types that are not listed are reported
+    /// as "Unknown".
+    /// </summary>
+    protected string FormatStatus()
+    {
+        string eventName;
+
+        switch(RequestType)
+        {
+            case 15:
+                eventName = "TP-PostCreateROMountPoint";
+                break;
+            case 14:
+                eventName = "TP-PostCreateDiskRemovable";
+                break;
+            case 1:
+                eventName = "TP-PreCreateFile";
+                break;
+            case 2:
+                eventName = "TP-PreCreateDir";
+                break;
+            case 5:
+                eventName = "TP-PreDeleteFile";
+                break;
+            case 6:
+                eventName = "TP-PreDeleteDir";
+                break;
+            case 7:
+                eventName = "Pre-Renamer";
+                break;
+            case 8:
+                eventName = "TP-PreRenameDir";
+                break;
+            case 9:
+                eventName = "TP-PrePasteD2D";
+                break;
+            case 10:
+                eventName = "TP-PrePasteDF";
+                break;
+            case 13:
+                eventName = "TP-PostDeviceMount";
+                break;
+            default:
+                eventName = "Unknown";
+                break;
+        }
+
+        return String.Format(CultureInfo.InvariantCulture,  ". Tampering protection: Data is potentially damaged | event type: {0}, MessageID: {1}, Driver version {2}", eventName, ProcessId, SequenceNumber);
+    }
+}
