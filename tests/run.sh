@@ -1,0 +1,10 @@
+#!/usr/bin/env bash
+# Builds the suite, then runs every test under Mono, inside Xvfb for the windows, with a scratch
+# Mono registry shared by the tests and the programs they start.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+dotnet build Suite.sln -nologo -v quiet
+scratch=$(mktemp -d)
+export MONO_REGISTRY_PATH=$scratch/registry MONO_IOMAP=all
+runner=${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow
