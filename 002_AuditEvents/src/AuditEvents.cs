@@ -1,6 +1,5 @@
 using AuditEvents;
 using TelraLia;
-using PrivaLio;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,6 +13,7 @@ using System.Text.RegularExpressions;
 
 namespace AuditEvents
 {
+    using PrivaLio;
     public class AuditInfo
     {
         private AdevtManager am = null;
@@ -42,6 +42,7 @@ namespace AuditEvents
         }
 
         public static AuditInfo Instance = new AuditInfo();
+        public static AuditInfo ai { get { return Instance; } }
         private UBEventTemplates ubevents;
 
         public void SetAudit(string src, EventLogEntryType status, int eventID, short category)
