@@ -11,7 +11,9 @@ namespace PrivaLio.GPO
 		/// <summary>Computer configuration</summary>
 		Computer,
 		/// <summary>User configuration</summary>
-		User
+		User,
+		/// <summary>A newly created policy (022 GPOAndAgentsInstaller)</summary>
+		NewGPO
 	}
 
 	/// <summary>
@@ -57,7 +59,9 @@ namespace PrivaLio.GPO
 		/// <summary>The package is assigned. Application packages that are installed to computers are automatically advertised during the computer startup process.</summary>
 		Assigned,
 		/// <summary>The package is removed. </summary>
-		Removed
+		Removed,
+		/// <summary>The name 019 uses for Assigned.</summary>
+		egDEPLOY_ASSIGNED_APPLICATION = Assigned
 
 	}
 
@@ -84,6 +88,8 @@ namespace PrivaLio.GPO
 		PF_BETA3_W2K = 0x00000010,
 		/// <summary>The package was automatically installed.</summary>
 		PF_AUTO_INSTALL = 0x00000040,
+		/// <summary>The name 019 uses for PF_AUTO_INSTALL: installed for every user automatically.</summary>
+		egAssignToOneTimePerMachine = PF_AUTO_INSTALL,
 		/// <summary>The package is assigned to user and have the Troubleshoot option available in Add/Remove programs.</summary>
 		PF_ASSIGNED = 0x00000400,
 		/// <summary>The uninstall is missing for this package.</summary>

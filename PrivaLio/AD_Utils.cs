@@ -1,0 +1,34 @@
+using System;
+using System.DirectoryServices;
+
+namespace PrivaLio
+{
+    /// <summary>
+    /// Active Directory helpers.
+    /// </summary>
+    public static class AD_Utils
+    {
+        /// <summary>
+        /// Binds to the domain's head entry and gives the domain's DNS name (corp.example.com),
+        /// read from the entry's distinguished name (DC=corp,DC=example,DC=com): as the domain's
+        /// name, and as the domain part of canonical names and of SYSVOL paths. An empty domain is
+        /// the computer's own domain.
+        /// </summary>
+        public static void GetDomainParameters(string domain, ref string domainName, ref string domainPart)
+        {
+            string distinguishedName;
+            using (DirectoryEntry entry = string.IsNullOrEmpty(domain) ? new DirectoryEntry() : new DirectoryEntry("LDAP://" + domain))
+            {
+                distinguishedName = (string)entry.Properties["distinguishedName"].Value;
+            }
+            string dnsName = string.Empty;
+            foreach (string part in distinguishedName.Split(','))
+            {
+                if (part.Trim().StartsWith("DC=", StringComparison.OrdinalIgnoreCase))
+                    dnsName += (dnsName.Length > 0 ? "." : string.Empty) + part.Trim().Substring(3);
+            }
+            domainName = dnsName;
+            domainPart = dnsName;
+        }
+    }
+}
