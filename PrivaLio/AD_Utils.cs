@@ -1,5 +1,6 @@
 using System;
 using System.DirectoryServices;
+using Microsoft.Win32;
 
 namespace PrivaLio
 {
@@ -29,6 +30,24 @@ namespace PrivaLio
             }
             domainName = dnsName;
             domainPart = dnsName;
+        }
+
+        /// <summary>
+        /// A product is the full version when a licence is stored for it under HKLM (at its
+        /// licence path, by default SOFTWARE\&lt;product code&gt;, value "License"); otherwise it is
+        /// the express version. Whether that licence is valid is LicenseHelper's check.
+        /// </summary>
+        public static bool IsFullVersion(string productCode)
+        {
+            return IsFullVersion(productCode, "SOFTWARE\\" + productCode);
+        }
+
+        public static bool IsFullVersion(string productCode, string licensePath)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(licensePath))
+            {
+                return key != null && key.GetValue("License") != null;
+            }
         }
     }
 }

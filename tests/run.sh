@@ -5,6 +5,6 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build Suite.sln -nologo -v quiet
 scratch=$(mktemp -d)
-export MONO_REGISTRY_PATH=$scratch/registry MONO_IOMAP=all
+export MONO_REGISTRY_PATH=$scratch/registry MONO_IOMAP=all LD_LIBRARY_PATH=$PWD/stubs/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}
 runner=${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow
