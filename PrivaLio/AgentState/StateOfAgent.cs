@@ -15,6 +15,22 @@ namespace PrivaLio.AgentState
         /// </summary>
         public static StateManager<StateOfAgent> sm = new StateManager<StateOfAgent>(new StateOfAgent());
 
+        private const string stateFileName = "AgentState.xml";
+
+        /// <summary>
+        /// This computer's state file, in its Windows folder.
+        /// </summary>
+        public static string pathState
+        {
+            get { return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Environment.SystemDirectory), stateFileName); }
+        }
+
+        /// <summary>
+        /// Another computer's state file over the network: {0} is the share of its Windows folder;
+        /// formatting with it leaves {0} for the computer's name.
+        /// </summary>
+        public static string statePathTemplate = @"\\{{0}}\{0}\" + stateFileName;
+
         public USBBlockerState USBBlockerState = new USBBlockerState();
         public PowerSavingState WELVEVIKState = new PowerSavingState();
     }
