@@ -155,7 +155,7 @@ internal sealed class SetInformationRecord : DriverEventBase
                 // The name starts 12 bytes into the payload. The length field counts bytes and is
                 // halved to UTF-16 chars, then capped at 32768 chars so a bad length cannot read
                 // far past the buffer. The cap is logged.
-                nint linkNamePtr = new(payload.ToInt64() + 12);
+                nint linkNamePtr = (payload + 12);
                 int linkNameLength = info.ke.ko / 2;
                 if (linkNameLength > 32768)
                 {
@@ -176,7 +176,7 @@ internal sealed class SetInformationRecord : DriverEventBase
                 EventKind = EventId.Rename;
                 // Same layout as the link case: the name is at byte 12, the length is in bytes,
                 // and it is capped at 32768 chars.
-                nint newNamePtr = new(payload.ToInt64() + 12);
+                nint newNamePtr = (payload + 12);
                 int newNameLength = info.kc.ks / 2;
                 if (newNameLength > 32768)
                 {
@@ -252,10 +252,10 @@ internal sealed class SecurityRecord : DriverEventBase
             if (data.qb.qh != 0)
                 Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.qs(data.qb.qh, data.qb.qi) + FormatStatus());
         }
-        nint nextBuffer = new(payload.ToInt64());
+        nint nextBuffer = (payload);
         // The volume descriptor sits at a fixed 65540-byte offset into the payload. The file
         // descriptor starts at the payload itself.
-        nint ss_sd_volume = new(payload.ToInt64() + 65540);
+        nint ss_sd_volume = (payload + 65540);
         nint ptrStringSecurityDescriptor = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(nint)));
         nint ptrStringSd = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(nint)));
         nint ptrStringSize = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(int)));

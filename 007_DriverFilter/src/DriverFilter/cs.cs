@@ -167,7 +167,7 @@ namespace DriverFilter
 				// entities or files while it is parsed.
 				readerSettings.DtdProcessing = DtdProcessing.Prohibit;
 				readerSettings.XmlResolver = null;
-				XmlReader reader = XmlReader.Create(ms, readerSettings);
+				XmlReader reader = XmlReader.Create(new StringReader(ConfigString), readerSettings);
 				XmlSerializer serializer = new XmlSerializer(typeof (SerializableStructures.SerializableFilterConfiguration));
 				SerializableStructures.SerializableFilterConfiguration serializableConfig = (SerializableStructures.SerializableFilterConfiguration)serializer.Deserialize(reader);
 				reader.Close();
@@ -468,8 +468,8 @@ namespace DriverFilter
 		}
 
 		/// <summary>
-		/// Only validates the configuration; nothing is sent to the driver here. Returns false and
-		/// logs the reason when validation fails.
+		/// Checks the configuration, which then gives the port its filters; nothing is sent to the
+		/// driver here. Returns false and logs the reason when validation fails.
 		/// </summary>
 		public static bool UpdateConfiguration(CommonTypes.FilterConfiguration Config)
 		{
@@ -521,13 +521,13 @@ namespace DriverFilter
 				{
 					if (string.Compare(device.ServiceName, serviceName, true, CultureInfo.CurrentCulture) == 0)
 					{
-						// A missing key makes key null and throws, and a non-string BuildVersion
+						// A missing key makes key null and throws, and a non-string DriverVersion
 						// value throws on the cast; both end in the empty catch and report not
-						// installed. A found service without a BuildVersion value also counts as
+						// installed. A found service without a DriverVersion value also counts as
 						// not installed.
 						RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + serviceName);
 
-						string buildVersion = (string)key.GetValue("BuildVersion");
+						string buildVersion = (string)key.GetValue("DriverVersion");
 
 						key.Close();
 

@@ -1,0 +1,209 @@
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Layout of the messages the minifilter sends over its communication port. Each message is a
+/// MessageHeader followed by an event: an EventHeader, the payload of its type (the structures
+/// below), then the UTF-16 path and the user's SID string at the fixed offsets of v.ac.Offsets.
+/// The driver's own header is not in the tree; this is the layout the library reads and writes.
+/// </summary>
+internal static class ProtocolConstants
+{
+    // The payload holds the file's security descriptor and, 65540 bytes in, the volume's.
+    const int PayloadLength = 65540 + 65536;
+    // Paths are up to 32768 UTF-16 characters, SID strings up to 128.
+    const int PathLength = 65536;
+    const int UserLength = 256;
+
+    internal static readonly int MaxMessageDataLength = Marshal.SizeOf(typeof(Messages.MessageHeader)) + v.ac.Offsets.il + UserLength;
+    internal static readonly int ReplyDataLength = Marshal.SizeOf(typeof(Messages.MessageHeader)) + Marshal.SizeOf(typeof(Messages.ReplyResult));
+
+    internal static class v
+    {
+        internal static class ac
+        {
+            /// <summary>Offsets from the start of an event: ik of the path, il of the SID string.</summary>
+            internal static class Offsets
+            {
+                internal static readonly int ik = Marshal.SizeOf(typeof(Messages.EventHeader)) + PayloadLength;
+                internal static readonly int il = ik + PathLength;
+            }
+        }
+    }
+
+    internal static class Messages
+    {
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct MessageHeader
+        {
+            internal int Magic;
+            internal int MessageType;
+            internal int Size;
+            internal int ReplyRequired;
+            internal long Timestamp;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct ReplyResult
+        {
+            internal int Result;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct EventHeader
+        {
+            internal int me;    // process looked up for name and image path
+            internal int mf;    // process id reported in records
+            internal int mg;    // request type
+            internal Device mh;
+            internal Time mi;
+            internal User mj;
+            internal Volume mk;
+            internal PathInfo ml;
+            internal FileState mm;
+            internal Checks mn;
+            internal Counters mo;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct Device
+        {
+            internal int px;    // 2 disk, 3 network, 4 optical
+            internal int py;    // nonzero: removable disk
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct Time
+        {
+            internal int mt;    // seconds since 1970
+            internal int mu, mv, mw, mx, my, mz, na;    // year, month, day, hour, minute, second, ms
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct User
+        {
+            internal int mp;    // bytes of the SID string
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct Volume
+        {
+            internal int ps;
+            internal long pt;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct PathInfo
+        {
+            internal int nb;    // bytes of the path
+            internal int nc;    // characters of its device prefix
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct FileState
+        {
+            internal int pu;    // system file
+            internal long pv;   // attributes
+            internal int pw;    // read-only
+        }
+
+        /// <summary>Integrity checks of the driver: an error flag and its value for each.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct Checks
+        {
+            internal int nf, ng, nh, ni, nj, nk, nl, nm, nn, no;
+        }
+
+        /// <summary>The driver's own counters, handed to AuditWriter with each event.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct Counters
+        {
+            internal int np, nq, nr, ns, nt, nu, nv, nw, nx, ny, nz;
+            internal int oa, ob, oc, od, oe, of, og, oh, oi, oj, ok, ol, om, oo, op, oq, os, ot, ou, ov, ow, ox, oy, oz;
+            internal int pa, pb, pc, pd, pe, pf, pg, ph, pi, pj, pk, pl, pm, pn, po, pp, pq, pr;
+        }
+
+        /// <summary>Payload of an access check: the driver's denial, the access asked for, a buffer size.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct FileAccessInfo
+        {
+            internal int options;
+            internal int devaccess;
+            internal int buffer;
+        }
+
+        /// <summary>Payload of a set-information request: the class (kb), then its data; a new name follows at byte 12.</summary>
+        [StructLayout(LayoutKind.Explicit)]
+        internal struct FileInfoData
+        {
+            [FieldOffset(0)] internal int kb;
+            [FieldOffset(4)] internal RenameInfo kc;
+            [FieldOffset(4)] internal LinkInfo ke;
+            [FieldOffset(4)] internal BasicInfo kh;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct RenameInfo
+        {
+            internal int kr;    // replace if exists
+            internal int ks;    // bytes of the new name
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct LinkInfo
+        {
+            internal int kn;    // replace if exists
+            internal int ko;    // bytes of the link name
+        }
+
+        [StructLayout(LayoutKind.Sequential, Pack = 4)]
+        internal struct BasicInfo
+        {
+            internal long kz;   // creation time
+            internal long la;   // last write time
+            internal Check lb;
+
+            [StructLayout(LayoutKind.Sequential)]
+            internal struct Check
+            {
+                internal int lc, ld;
+            }
+        }
+
+        /// <summary>Payload of a create request.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct CreateData
+        {
+            internal int lg;    // the file exists
+            internal int lh;    // create options; the top byte is the disposition
+            internal int li;    // access asked for
+            internal int lj;    // share access
+            internal Check lk;
+
+            [StructLayout(LayoutKind.Sequential)]
+            internal struct Check
+            {
+                internal int ll, lm;
+            }
+        }
+
+        /// <summary>Payload of a set-security request.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct SecurityData
+        {
+            internal Info qa;
+            internal Errors qb;
+
+            [StructLayout(LayoutKind.Sequential)]
+            internal struct Info
+            {
+                internal int qc;    // security information of the volume descriptor
+            }
+
+            [StructLayout(LayoutKind.Sequential)]
+            internal struct Errors
+            {
+                internal int qf, qg, qh, qi;
+            }
+        }
+    }
+}
