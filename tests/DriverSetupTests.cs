@@ -4,10 +4,11 @@ using Xunit;
 
 namespace Tests
 {
+  [Collection("Driver installs")]
   public class DriverSetupTests
   {
     // Beside the exe, as the installer expects its package.
-    static string Package(string name)
+    internal static string Package(string name)
     {
       string folder = Programs.NewFolder();
       File.Copy(Path.Combine(Programs.Output, "009_DriverSetup.exe"), Path.Combine(folder, "009_DriverSetup.exe"));
