@@ -74,8 +74,9 @@ namespace WELVEVIK
         internal void BeginApplySettings(IProgressHandler iph, MainDlg gpopolicy, bool isHideMac)
         {
             // Program.ti holds the previously saved settings and is used as the rollback source
-            // and to find links to remove.
+            // and to find links to remove; from here on it holds the settings being applied.
             TaskInfo oldSgpoInfo = Program.ti;
+            Program.ti = _thisgpoInfo;
             string sDbigFilePath = _thisgpoInfo.dirUNCShareMsiAgent;
             if (isHideMac)
             {
@@ -101,7 +102,7 @@ namespace WELVEVIK
                 try
                 {
                     string onlyAddLicensedComputers = _thisgpoInfo.OnlyAddLicensedComputers();
-                    RegistryKey regWosa = Registry.LocalMachine.OpenSubKey(Program.sRootRegKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    RegistryKey regWosa = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Program.sRootRegKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
                     regWosa.SetValue("ALCOnly", onlyAddLicensedComputers);
                 }
                 catch (Exception exc)
@@ -157,6 +158,7 @@ namespace WELVEVIK
                 {
                     Trace.TraceWarning(ResourceStrings.GetString(537418466) + e);
                     CloseForm(iph, gpopolicy);
+                    return;
                 }
                 catch (Exception exc)
                 {
@@ -190,7 +192,7 @@ namespace WELVEVIK
                             // only when a package was found and its version number is below 4.
                             if (!string.IsNullOrEmpty(fileName) && (Convert.ToInt32(obj) < 4))
                             {
-                                File.Replace(Program.ti.dirUNCShareMsiAgent, fileName, fileName + ResourceStrings.GetString(537418513));
+                                File.Replace(Path.Combine(Program.ti.dirUNCShareMsiAgent, TaskInfo.nameMsiFile), fileName, fileName + ResourceStrings.GetString(537418513));
 
                                 GPOConfigurator gpoconf = new GPOConfigurator(filterGPO);
                                 gpoconf.ConfigureSoftwareInstallationIfNeeds(fileName, fileName, GPOConfiguration.NewGPO);
@@ -263,7 +265,7 @@ namespace WELVEVIK
                     {
                         // A missing share path gets its own message built from the path; any other
                         // share error shows the exception text. Both stop without rollback.
-                        if (exc.Source == AgentLocationException.Sources.EmptyPath.ToString())
+                        if (exc.Source == AgentLocationException.Sources.CheckExistsShare.ToString())
                         {
                             UserShowWarning(String.Format(Resources.GetString27(), sDbigFilePath, sDbigFilePath));
                         }

@@ -9,6 +9,8 @@ using PrivaLio;
 using PrivaLio.GPO;
 using WELVEVIK.Forms;
 using System.Security.Principal;
+using AgentState = PrivaLio.AgentState;
+using DirectoryObjectPicker = PrivaLio.DirectoryObjectPicker;
 
 namespace WELVEVIK
 {
@@ -121,7 +123,7 @@ namespace WELVEVIK
 
             CSettingsControl();
 
-            TaskScheduler.CScheduledTaskMaster.SetJobName(Properties.Resources.GetString64());
+            PrivaLio.TaskScheduler.CScheduledTaskMaster.SetJobName(Properties.Resources.GetString64());
 
             Updater updater = new Updater(About.title, About.productCode, About.version, Program.productcode);
             updater.StartUpdate(Program.m_lh, Program.IsSetup);
@@ -1191,8 +1193,8 @@ namespace WELVEVIK
                                                                       EnumHelper.GetText(
                                                                            AgentState.PowerEnum.Shutdown)));
             cbStandbyActions.DataSource = actionList;
-            cbStandbyActions.DisplayMember = "DataText";
-            cbStandbyActions.ValueMember = "DataValue";
+            cbStandbyActions.DisplayMember = "display";
+            cbStandbyActions.ValueMember = "PowerState";
         }
 
         private void FormSettings_Load(object sender, EventArgs e)
@@ -1411,8 +1413,8 @@ namespace WELVEVIK
         }
 
         /// <summary>
-        /// Copies the dialog state into Program.tiNew, saves it and returns it. Program.ti is
-        /// pointed at the same object early, so from here on both names refer to one instance.
+        /// Copies the dialog state into Program.tiNew, saves it and returns it. Program.ti keeps
+        /// the settings applied before; BeginApplySettings replaces them.
         /// </summary>
         private TaskInfo SaveSettings()
         {
@@ -1423,9 +1425,6 @@ namespace WELVEVIK
             }
 
             dirUNCShareMsiAgent = txPathToShare.Text.Trim();
-            // After this assignment Program.ti and Program.tiNew are the same object. Code that
-            // compares old and new settings must capture the old one before this call.
-            Program.ti = Program.tiNew;
             Program.tiNew.bUseProgramsWhiteList = cbUseWhiteList.Checked;
             Program.tiNew.dirUNCShareMsiAgent = dirUNCShareMsiAgent;
             Program.tiNew.bSavePower = this.checkBoxEnableAgent.Checked;

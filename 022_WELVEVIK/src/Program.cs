@@ -12,6 +12,7 @@ using System.Diagnostics.CodeAnalysis;
 
 using PrivaLio;
 using PrivaLio.GPO;
+using PrivaLio.Log;
 
 using System.Reflection;
 

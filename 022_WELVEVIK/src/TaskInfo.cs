@@ -29,6 +29,14 @@ namespace WELVEVIK
 
         public static string tracer = string.Empty;
 
+        /// <summary>
+        /// Declared so that the static fields below are set when TaskInfo is first used, not
+        /// already when a method that names it (Main) is compiled.
+        /// </summary>
+        static TaskInfo()
+        {
+        }
+
         public static bool bTopMost = false;
 
         public static string nameMsiFile = ResourceStrings.GetString(537421820);

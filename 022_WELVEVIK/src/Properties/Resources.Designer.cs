@@ -315,6 +315,24 @@ namespace WELVEVIK.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string: the message shown when the tool can't start.
+        /// </summary>
+        internal static string strInitFormError {
+            get {
+                return GetResourceManager().GetString("strInitFormError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string: the address of the download page of new versions.
+        /// </summary>
+        internal static string UpdateWELVEVIK {
+            get {
+                return GetResourceManager().GetString("UpdateWELVEVIK", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Icon.
         /// </summary>
         internal static global::System.Drawing.Icon GetIcon() {

@@ -1,4 +1,5 @@
 using PrivaLio;
+using AgentState = PrivaLio.AgentState;
 
 namespace WELVEVIK.Reporting
 {
@@ -14,5 +15,16 @@ namespace WELVEVIK.Reporting
         public double duration;
         public AgentState.PowerEnum powerState;
         public double kilowattSaved;
+
+        /// <summary>
+        /// A session of durationInMinutes, with the kilowatts it saved (Calculations.CalcKilowattsSaved).
+        /// </summary>
+        public PowerSavingSession(int computersCount, double durationInMinutes, AgentState.PowerEnum powerState)
+        {
+            this.computersCount = computersCount;
+            this.duration = durationInMinutes;
+            this.powerState = powerState;
+            this.kilowattSaved = Calculations.CalcKilowattsSaved(durationInMinutes, powerState, computersCount);
+        }
     }
 }

@@ -4,7 +4,6 @@ using System.Net.Mail;
 using System.Text;
 using Utilities;
 using WELVEVIK.Reporting;
-using WELVEVIK.Common;
 using System.Linq;
 using PrivaLio;
 

@@ -1,8 +1,8 @@
 using System;
 using PrivaLio;
+using AgentState = PrivaLio.AgentState;
 using Utilities;
 using WELVEVIK;
-using WELVEVIK.Common;
 
 namespace WELVEVIK.Reporting
 {

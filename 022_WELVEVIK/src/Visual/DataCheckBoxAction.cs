@@ -1,4 +1,5 @@
 using PrivaLio;
+using AgentState = PrivaLio.AgentState;
 
 namespace WELVEVIK.Visual
 {
