@@ -40,6 +40,29 @@ namespace DBManager
             DBManager.DatabaseInstance.settingsComputersView = "AD_Computers_View";
             DBManager.DatabaseInstance.settingsUsername = null;
             DBManager.DatabaseInstance.UseWindowsSecurity = false;
+
+            // The settings that ChangeSettings saves, read back at start (shared by the web
+            // services and the monitoring service of this computer).
+            SettingsFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
+                + "\\EllaVan\\USBBlocker\\DBManager.xml";
+            privateDataStore = new LSA_Utils("L$DBManager");
+            XMLPropertySaver.XMLClient settings = XMLPropertySaver.XMLClient.GetClient(SettingsFilePath,
+                XMLPropertySaver.XMLClient.Rights.ReadRights);
+            try
+            {
+                if (settings != null)
+                {
+                    setDatabase(settings[EncodedStrings.GetString(1307031606)]);
+                    setServer(settings[EncodedStrings.GetString(1307032011)]);
+                    setSchema(settings[EncodedStrings.GetString(1307032030)]);
+                    setUsername(settings[EncodedStrings.GetString(1307032017)]);
+                    setUseIntegratedAuthorisation(settings[EncodedStrings.GetString(1307032034)] == true.ToString());
+                }
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.Message);
+            }
         }
 
         public DatabaseInstance()
@@ -591,7 +614,7 @@ namespace DBManager
                 return new List<Computer>();
             
             //Удаляем лишнюю запятую в конце
-            idString.Length -= 3;
+            idString.Length -= 2;
 
             return this.ComputerTableEnquire(string.Format(selectRecords,
                 ComposeViewName(),
@@ -689,7 +712,7 @@ namespace DBManager
                 {
                     this.RecheckDBConnection();
                     DbCommand sqlCommand = this.dbConnection.CreateCommand();
-                    sqlCommand.CommandText = string.Format(value, id, ComposeViewName());
+                    sqlCommand.CommandText = string.Format(value, ComposeViewName(), id);
 
                     sqlCommand.Prepare();
                     sqlDataReader = sqlCommand.ExecuteReader();

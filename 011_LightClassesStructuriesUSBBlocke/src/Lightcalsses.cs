@@ -320,6 +320,14 @@ namespace LightClasses
 			Errors = 3,
 			FileNotFound = 4,
 			PendingInstall = 5,
+			// The names 017 and 021 use for the same values: Running and Waiting are the codes
+			// the database stores (1 and 3); AllElements asks for every state.
+			Undefined = Unknown,
+			Running = AllRight,
+			Warning = Warnings,
+			Error = Errors,
+			Waiting = Errors,
+			AllElements = -1,
 		}
 	}
 }
@@ -373,6 +381,8 @@ namespace LightClasses.Structuries
 		Status = 2,
 		HasBlockedDevice = 3,
 		AdditionalInfo = 4,
+		// 021's name for the first column.
+		ID = None,
 	}
 }
 
@@ -383,6 +393,8 @@ namespace LightClasses.Structuries
 		// Fields
 		Ascending = 0,
 		Descending = 1,
+		// 021's name.
+		ASC = Ascending,
 	}
 }
 

@@ -202,7 +202,13 @@ namespace DBManager.DatabaseElements
         public enum Status
         {
             Suscess = 0,
-            Failed = 1
+            Failed = 1,
+            // The names 015 and 021 use; the stored codes stay 1 (Suscess) and 3 (Failed).
+            Ok = Suscess,
+            Running = Suscess,
+            Unspecified = Failed,
+            PossiblyDown = Failed,
+            NOT_SET = Failed
         }
 
         private int id;
@@ -227,6 +233,16 @@ namespace DBManager.DatabaseElements
         /// </summary>
         public Computer(string name, Status status, string statusString, bool hasBlockedDevice, string additionalInfo)
             : this(-1, name, status, statusString, hasBlockedDevice, additionalInfo)
+        {
+        }
+
+        /// <summary>
+        /// A computer listed before its first check: the two times become its status text and its
+        /// additional info, in the agent state's date format.
+        /// </summary>
+        public Computer(string name, Status status, DateTime statusTime, bool hasBlockedDevice, DateTime infoTime)
+            : this(name, status, statusTime.ToString(PrivaLio.AgentState.XSGlobals.sDateFormat), hasBlockedDevice,
+                infoTime.ToString(PrivaLio.AgentState.XSGlobals.sDateFormat))
         {
         }
 
