@@ -171,8 +171,8 @@ public static class AgentGuard
     }
 
     /// <summary>
-    /// Returns false unless this is the full version and the config source is Console or
-    /// ConfigFile; any other source also yields false.
+    /// Returns false unless this is the full version and the config source is RegistryPolicy or
+    /// LocalFile; any other source also yields false.
     /// </summary>
     private static bool IsTamperingProtectionEnabled()
     {
@@ -180,11 +180,11 @@ public static class AgentGuard
         if (!UBSharedLibrary.InterfaceUB.UBAgent.m_bFullVersion)
             return bEnabled;
 
-        if (UBSharedLibrary.InterfaceUB.UBAgent.configSource == TelraLia.AgentProduct.ConfigSource.Console)
+        if (UBSharedLibrary.InterfaceUB.UBAgent.configSource == TelraLia.AgentProduct.ConfigSource.RegistryPolicy)
         {
             bEnabled = TelraLia.InterfaceUBAgent.ubTi.bTampering;
         }
-        else if (UBSharedLibrary.InterfaceUB.UBAgent.configSource == TelraLia.AgentProduct.ConfigSource.ConfigFile)
+        else if (UBSharedLibrary.InterfaceUB.UBAgent.configSource == TelraLia.AgentProduct.ConfigSource.LocalFile)
         {
             // Reads the config file on every call, so it picks up edits made since startup.
             PrivaLio.AgentState.USBBlockerConfig config = TelraLia.UBAProduct.smConfig.ReadState(TelraLia.UBAProduct.pathConfig);

@@ -172,7 +172,7 @@ public sealed class AuditFilterManager
         if (_bTraceEnabled) Trace.WriteLine(StringResources.GetString(787202428));
 
         FilterConfiguration userConfig;
-        var configState = ConfigSerializer.DeserializeConfig(out userConfig, filePath);
+        var configState = ConfigSerializer.DeserializeConfig(out userConfig, File.ReadAllText(filePath));
 
         // A non-empty string from the deserializer means failure; the agent then falls back to an
         // empty configuration rather than keeping the previous one.

@@ -64,7 +64,7 @@ internal static class DeviceArrivalWatcher
                 //продолжаем работу
                 continue;
             }
-            DoSomething((ManagementBaseObject)InsertedDrive.Properties["TargetInstance"].Value);
+            DoSomething(InsertedDrive);
         }
     }
 

@@ -255,7 +255,7 @@ public sealed class PowerActionService
         {
             InterfaceWELVEVIK.stateWELVEVIK.Environ.Power.Reason = string.Format(
                 Resources2.GetText18(),
-                StateInfoCommon.consoleUser.rh);
+                StateInfoCommon.consoleUser.AccountName);
         }
         else if (bWELVEVIK4)
         {

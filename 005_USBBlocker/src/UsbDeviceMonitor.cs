@@ -83,8 +83,8 @@ static class UsbDeviceMonitor
         string userSid;
 
         {
-            userName = TelraLia.StateInfoCommon.consoleUser.rh;
-            userSid = TelraLia.StateInfoCommon.consoleUser.rg;
+            userName = TelraLia.StateInfoCommon.consoleUser.AccountName;
+            userSid = TelraLia.StateInfoCommon.consoleUser.Sid;
 
             if (traceEnabled)
             {
@@ -622,7 +622,7 @@ static class UsbDeviceMonitor
                 record.Blocked = true;
                 record.ConnectingTime = device.connectingTime.ToString(PrivaLio.AgentState.XSGlobals.sDateFormat);
                 record.DevChild = null;
-                record.DeviceID = device.vendorInfo.vid;
+                record.DeviceID = device.vendorInfo.VendorId;
                 record.DevInst = device.devInst;
                 record.DevType = device.supportedType.DisplayName;
                 record.FriendlyName = device.friendlyName;
@@ -645,7 +645,7 @@ static class UsbDeviceMonitor
                 record.Reason = device.actionReason;
                 record.Success = true;
 
-                if (device.actionErrors.Length == 0 || parent.actionErrors.Length == 0)
+                if (device.actionErrors.Length > 0 || parent.actionErrors.Length > 0)
                     record.Success = false;
 
                 bool alreadyKnown = false;
@@ -915,7 +915,7 @@ static class UsbDeviceMonitor
 
         if (traceEnabled)
         {
-            Trace.WriteLine("devInst: " + device.vendorInfo.vid + "  "
+            Trace.WriteLine("devInst: " + device.vendorInfo.VendorId + "  "
                 + device.vendorInfo.pid + "  " + device.vendorInfo.number);
 
            Trace.WriteLine("Black List:");

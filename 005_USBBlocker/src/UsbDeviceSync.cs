@@ -64,7 +64,7 @@ public static class UsbDeviceSync
             dbi.Blocked |= usbDev.MasksBlockedOnly || usbParent.MasksBlockedOnly;
             dbi.ConnectingTime = usbDev.connectingTime.ToString(XSGlobals.sDateFormat);
             dbi.DevChild = null;
-            dbi.DeviceID = usbDev.vendorInfo.vid;
+            dbi.DeviceID = usbDev.vendorInfo.VendorId;
             dbi.DevInst = usbDev.devInst;
             dbi.DevType = usbDev.supportedType.DisplayName;
             dbi.FriendlyName = usbDev.friendlyName;
@@ -85,9 +85,8 @@ public static class UsbDeviceSync
             dbi.PluggedInBy.SID = usbDev.pluggedInBySid;
             dbi.Reason = usbDev.actionReason;
             dbi.Success = true;
-            // Success is cleared when either error string is empty, so a device with no errors on
-            // both itself and its parent is recorded as unsuccessful.
-            if (usbDev.actionErrors.Length == 0 || usbParent.actionErrors.Length == 0)
+            // Success is cleared when the device or its parent has errors.
+            if (usbDev.actionErrors.Length > 0 || usbParent.actionErrors.Length > 0)
                 dbi.Success = false;
 
             bool fit = true;

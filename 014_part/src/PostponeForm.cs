@@ -13,7 +13,8 @@ using System.Security.Principal;
 using System.Windows.Forms;
 
 using PrivaLio;
-using TelraLia.InterfaceWELVEVIK;
+using static TelraLia.InterfaceWELVEVIK;
+using AgentState = PrivaLio.AgentState;
 using WELVEVIK;
 
 /// <summary>

@@ -15,14 +15,14 @@ internal static class Program
 {
     #region Vars
 
-    public static IpcClient mainForm = null;
+    public static IpcClient ipcClient = null;
     public static string productCode = InterfaceWELVEVIK.WELVEVIKAgent.productcode;
     public static string productName = InterfaceWELVEVIK.WELVEVIKAgent.productname;
     public static string[] productShortCodes = InterfaceWELVEVIK.WELVEVIKAgent.productshortcode;
     public static string eventSourceName = InterfaceWELVEVIK.WELVEVIKAgent.productEventSource;
     static string nl = Environment.NewLine;
 
-    public static AgentSettings agentService = null;
+    public static AgentSettings settings = null;
 
     #endregion
     
@@ -42,7 +42,7 @@ internal static class Program
             Trace.TraceInformation(StringTable.GetString(-10519501) + nl);
             LogStartupInfo(args);
 
-            agentService = new AgentSettings(args);
+            settings = new AgentSettings(args);
         
             //Check License
             bool allow = false;
@@ -76,7 +76,7 @@ internal static class Program
     
             // The IPC client must exist before the form is shown, because PostponeForm reaches the
             // agent through this static field.
-            mainForm = new IpcClient();
+            ipcClient = new IpcClient();
 
             Trace.TraceInformation(StringTable.GetString(-10519420));
 

@@ -12,7 +12,8 @@ using System.Text;
 using System.Windows.Forms;
 
 using PrivaLio;
-using TelraLia.InterfaceWELVEVIK;
+using static TelraLia.InterfaceWELVEVIK;
+using AgentState = PrivaLio.AgentState;
 using WELVEVIK;
 
 using System.Security.Principal;
@@ -223,7 +224,7 @@ public sealed class IpcClient
     // Registers WelvevikGuiIPC as a remote type, so "new WelvevikGuiIPC()" below returns a proxy to the
     // service; this constructor must run only once per process, since a channel can be registered
     // only once.
-    RemotingConfiguration.RegisterWellKnownClientType(typeof(WelvevikGuiIPC), "EllaVanWelvevikGuiIPC");
+    RemotingConfiguration.RegisterWellKnownClientType(typeof(WelvevikGuiIPC), "ipc://EllaVanWelvevikGuiIPC/EllaVanWelvevikGuiIPC");
   }
 
   public int RequestPostpone(int SecondsToPostpone)

@@ -348,7 +348,7 @@ public sealed class PasswordForm : Form
                 System.Threading.Thread.Sleep(100);
                 // The agent decides validity; this form only records the result and shows it to
                 // the user.
-                bool accepted = AppStartup.unlockClient.TestTempDeviceAccess(textBox1.Text);
+                bool accepted = AppStartup.unlockClient.CheckPassword(textBox1.Text);
                 Cursor.Current = Cursors.Default;
                
                 if (accepted == true)
@@ -461,7 +461,7 @@ public sealed class PasswordForm : Form
                 System.Threading.Thread.Sleep(100);
                 // A non-empty result means the agent could not withdraw the access; an empty
                 // string ends the loop on the first pass without asking.
-                verResStr = AppStartup.unlockClient.CancelLicense();
+                verResStr = AppStartup.unlockClient.RequestTemporaryAccess();
                 Cursor.Current = Cursors.Default;
                 
                 if (verResStr.Length > 0)

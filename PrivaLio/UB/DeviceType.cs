@@ -22,5 +22,28 @@ namespace PrivaLio.UB
     public class DeviceTypes
     {
         public List<DeviceType> Devices = new List<DeviceType>();
+
+        /// <summary>
+        /// Adds copies of the other set's types whose names this set lacks.
+        /// </summary>
+        public void Merge(DeviceTypes other)
+        {
+            foreach (DeviceType type in other.Devices)
+            {
+                if (!Devices.Exists(d => d.DisplayName == type.DisplayName))
+                    Devices.Add(type.Clone());
+            }
+        }
+
+        /// <summary>
+        /// The set as the agent's configuration holds it (its XML form); throws on other text.
+        /// </summary>
+        public static DeviceTypes LoadFromXmlString(string xml)
+        {
+            using (System.IO.StringReader reader = new System.IO.StringReader(xml))
+            {
+                return (DeviceTypes)new System.Xml.Serialization.XmlSerializer(typeof(DeviceTypes)).Deserialize(reader);
+            }
+        }
     }
 }

@@ -65,8 +65,8 @@ namespace UBSharedLibrary
 						found = true;
 						break;
 					}
-					if (found) break;
 				}
+				if (found) break;
 			}
 			if (!found)
 			{

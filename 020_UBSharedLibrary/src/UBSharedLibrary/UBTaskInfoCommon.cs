@@ -156,7 +156,7 @@ namespace UBSharedLibrary
             state.Configuration.SpecifiedUsers.Names = strAccessOfUsersNames;
             state.Configuration.DisabledUsers.SIDs = disabledUsers;
             state.Configuration.DisabledUsers.Names = disabledUsersNames;
-            state.Configuration.UseExcludedComputers = this.ClientsInformation.UseExcludedComputer;
+            state.Configuration.UseExcludedComputers = info.UseExcludedComputer;
             state.Configuration.ExcludedComputers.SIDs = info.ExclComps;
             int index = info.ExclCompsNames.LastIndexOf(";");
             state.Configuration.ExcludedComputers.Names = info.ExclCompsNames.Substring(index + 1);

@@ -9,50 +9,23 @@ using TelraLia;
 using PrivaLio;
 using PrivaLio.AgentState;
 using PrivaLio.UB;
+using UBSharedLibrary;
 
 
-namespace USBBlocker
+namespace TelraLia
 {
 	/// <summary>
-	/// USB devices of all types are allowed by default.
+	/// USB devices of all types are allowed by default. The agent's settings of the blocker, loaded
+	/// from the registry policy or the local configuration file; the state they are reported in is
+	/// the base's, the agent state's blocker section.
 	/// </summary>
 
-	public class UBTaskInfo
+	public class UBTaskInfoAgent : UBTaskInfoCommon
 	{
-    /// <summary>
-    /// Every instance writes into this one shared static state object, so the object last
-    /// constructed sets what is reported.
-    /// </summary>
-    public static USBBlockerState state = InterfaceUB.stateUB; 
     public static int monitorPeriod = 15;
 
     //Monitor
     public static bool licChecked = true;
-
-		//Driver State
-		public string DrvConfig = string.Empty;
-
-		//Blocking
-		public bool	bBlock = false;
-		public DeviceTypes chosenDevTypes = new DeviceTypes();
-		private string blockDevTypes = string.Empty;
-
-    public List<BWDevice> lstBlack    = new List<BWDevice>();
-    public List<BWDevice> lstWhite    = new List<BWDevice>();
-    public string tempAccess = string.Empty;
-    public bool bUseBWLists       = false;
-    public bool bUseTempAccess    = false;
-    public bool bTampering        = false;
-
-		public DeviceTypes supportedDevTypes = new DeviceTypes();
-
-		public bool	bUseAccessOfUsers = false;
-		public string accessOfUsers = string.Empty;//SIDs
-		public string accessOfUsersNames = string.Empty;//Names
-
-		//внутренние члены класса
-		private string strDisabledUsers = string.Empty;//SIDs
-		private string strDisabledUsersNames = string.Empty;//Names
 
 		private string domainName = string.Empty;
 
@@ -63,16 +36,6 @@ namespace USBBlocker
     public string exclComps = string.Empty;
     public string exclCompsNames = string.Empty;
 
-		//Block message
-		public bool bBlockMessage = false;
-		public string strBlockMessage = string.Empty;
-
-    private static string NEWLINE = Environment.NewLine;
-
-    public static string tracer = string.Empty;
-
-		private static PrivaLio.HashSet<int> hsAuditingEvents = new PrivaLio.HashSet<int>();
-		
 		public static void LoadAuditingEvents()
 		{
 			if(InterfaceUB.UBAgent.configSource == AgentProduct.ConfigSource.RegistryPolicy)
@@ -89,8 +52,8 @@ namespace USBBlocker
 			RegistryKey ProgramKey = ProgramRoot.OpenSubKey(strRegAgentSubKey );
 			if(ProgramKey != null)
 			{
-				hsAuditingEvents = PrivaLio.Convert.StringToHash(ProgramKey.GetValue(Globals.REG_VALUE_AUDITING_EVENTS, hsAuditingEvents).ToString());
-				TelraLia.AuditInfo.ai.auditingEvents = hsAuditingEvents;
+				hsAuditingEvents = AuditEvents.EventTypes.Parse(ProgramKey.GetValue(Globals.REG_VALUE_AUDITING_EVENTS, hsAuditingEvents).ToString());
+				AuditEvents.AuditInfo.ai.auditingEvents = hsAuditingEvents;
 			}
 			else
 			{
@@ -101,16 +64,19 @@ namespace USBBlocker
 		{
 			USBBlockerConfig usbbConfig = UBAProduct.smConfig.ReadState(UBAProduct.pathConfig);
 			string strEvents = usbbConfig.Configuration.AuditingEvents;
-			hsAuditingEvents = PrivaLio.Convert.StringToHash(strEvents);
-			TelraLia.AuditInfo.ai.auditingEvents = hsAuditingEvents;
+			hsAuditingEvents = AuditEvents.EventTypes.Parse(strEvents);
+			AuditEvents.AuditInfo.ai.auditingEvents = hsAuditingEvents;
 		}
 
 		#region CONSTRUCTOR
-    public UBTaskInfo() : this(true) 
+    public UBTaskInfoAgent() : this(true, true) 
 		{
 		}
 
-		public UBTaskInfo(bool moveEvalFromPolicy)
+		/// <summary>
+		/// With updateState the agent state's configuration section reports the loaded settings.
+		/// </summary>
+		public UBTaskInfoAgent(bool moveEvalFromPolicy, bool updateState)
 		{
 			// Auditing events are loaded first because they come straight from the registry or the
 			// config file. Loading them after the main config would overwrite that config.
@@ -144,7 +110,7 @@ namespace USBBlocker
       }
       catch(Exception exc)
       {
-        Trace.TraceError(PrivaLio.Convert.GetMethodName() + "Exception: " + exc.ToString());
+        Trace.TraceError(AgentIdentity.GetCallerName() + "Exception: " + exc.ToString());
       }
 
 			//сохраняются оригинальные параметры Агента
@@ -159,7 +125,8 @@ namespace USBBlocker
 			Trace.TraceInformation("...DONE");
 
       //Init State Info
-      StateFromTaskInfo();
+      if (updateState)
+        StateFromTaskInfo();
     }
 		#endregion
 
@@ -168,9 +135,10 @@ namespace USBBlocker
     {
       state.Monitoring.Time = DateTime.Now.ToUniversalTime().ToString(XSGlobals.sDateFormat);
       state.Monitoring.PeriodMinutes = monitorPeriod;
-      ConfigFromTaskInfo(domainName, blockOUs, accessOfUsers,  accessOfUsersNames, 
-                          strDisabledUsers, strDisabledUsersNames,
-                          exclComps, exclCompsNames);
+      ClientsInformation = new ClientsInfo { DomainName = domainName, UseBlockOUs = bBlockOU, BlockOUs = blockOUs,
+                          UseExcludedComputer = bExclComp, ExclComps = exclComps, ExclCompsNames = exclCompsNames };
+      ConfigFromTaskInfo(ClientsInformation, strAccessOfUsers, strAccessOfUsersNames,
+                          strDisabledUsers, strDisabledUsersNames);
     }
 		#endregion
 
@@ -187,7 +155,7 @@ namespace USBBlocker
 				DrvConfig = usbbConfig.Configuration.DriverConfig;
 				// The driver gets its config before the bBlock check, so it is set even when
 				// blocking is disabled.
-				InterfaceUB.Driver.SetState(DrvConfig);//to Driver
+				InterfaceUBAgent.Driver.SetState(DrvConfig);//to Driver
 
 	  // With blocking disabled, every user, computer, passcode and list setting keeps its previous
 	  // or default value.
@@ -200,11 +168,11 @@ namespace USBBlocker
 				domainName = usbbConfig.Configuration.DomainName;
 				bUseAccessOfUsers = usbbConfig.Configuration.UseSpecifiedUsers;
 				tracer = tracer + NEWLINE + "  UseAccessOfUsers " + bUseAccessOfUsers.ToString(); 
-				accessOfUsers =  usbbConfig.Configuration.SpecifiedUsers.SIDs;
-				tracer = tracer + NEWLINE + "  AccessOfUsers " + accessOfUsers;
-				Trace.TraceInformation("BlockAcess(" + bUseAccessOfUsers.ToString() + "): " + accessOfUsers);
+				strAccessOfUsers =  usbbConfig.Configuration.SpecifiedUsers.SIDs;
+				tracer = tracer + NEWLINE + "  AccessOfUsers " + strAccessOfUsers;
+				Trace.TraceInformation("BlockAcess(" + bUseAccessOfUsers.ToString() + "): " + strAccessOfUsers);
 
-				accessOfUsersNames = usbbConfig.Configuration.SpecifiedUsers.Names;
+				strAccessOfUsersNames = usbbConfig.Configuration.SpecifiedUsers.Names;
 
 				bExclComp = usbbConfig.Configuration.UseExcludedComputers;
 				exclComps = usbbConfig.Configuration.ExcludedComputers.SIDs;
@@ -323,7 +291,7 @@ namespace USBBlocker
           }
         }
 				DrvConfig = ProgramKey.GetValue(Globals.REG_VALUE_UBDRIVERCONFIG, DrvConfig).ToString();
-				InterfaceUB.Driver.SetState(DrvConfig);//to Driver
+				InterfaceUBAgent.Driver.SetState(DrvConfig);//to Driver
 
 		  if(!bBlock)
 		Trace.TraceInformation("USBBlocker is not started because it's disabled in configuration.");
@@ -334,10 +302,10 @@ namespace USBBlocker
 				domainName = ProgramKey.GetValue(Globals.REG_VALUE_DOMAINNAME, domainName).ToString();
         bUseAccessOfUsers = System.Convert.ToBoolean(ProgramKey.GetValue(Globals.REG_VALUE_USE_SPECIFIED_USERS, bUseAccessOfUsers).ToString());
 				tracer = tracer + NEWLINE + "  UseAccessOfUsers " + bUseAccessOfUsers.ToString();
-				accessOfUsers =  ProgramKey.GetValue(Globals.REG_VALUE_SPECIFIED_USERS, accessOfUsers).ToString();
-				tracer = tracer + NEWLINE + "  AccessOfUsers " + accessOfUsers;				      
-				Trace.TraceInformation("BlockAcess(" + bUseAccessOfUsers.ToString() + "): " + accessOfUsers);
-        accessOfUsersNames = ProgramKey.GetValue(Globals.REG_VALUE_SPECIFIED_USERS_NAMES, accessOfUsersNames).ToString();
+				strAccessOfUsers =  ProgramKey.GetValue(Globals.REG_VALUE_SPECIFIED_USERS, strAccessOfUsers).ToString();
+				tracer = tracer + NEWLINE + "  AccessOfUsers " + strAccessOfUsers;				      
+				Trace.TraceInformation("BlockAcess(" + bUseAccessOfUsers.ToString() + "): " + strAccessOfUsers);
+        strAccessOfUsersNames = ProgramKey.GetValue(Globals.REG_VALUE_SPECIFIED_USERS_NAMES, strAccessOfUsersNames).ToString();
 
         bExclComp = System.Convert.ToBoolean(ProgramKey.GetValue(Globals.REG_VALUE_USE_EXCLUDED_COMPS, bExclComp).ToString());
 				exclComps = ProgramKey.GetValue(Globals.REG_VALUE_EXCLUDE_COMPS, exclComps).ToString();
@@ -422,72 +390,12 @@ namespace USBBlocker
 			else
 			{
 				tracer = tracer + NEWLINE + "AgentRootKey not found";
-				Trace.TraceWarning(PrivaLio.Convert.GetMethodName() + "Cannot find registry key: " + strRegAgentSubKey);
+				Trace.TraceWarning(AgentIdentity.GetCallerName() + "Cannot find registry key: " + strRegAgentSubKey);
 			}
 
 			// As in the file loader, this replaces tracer, including the "AgentRootKey not found"
 			// note.
 			tracer = NEWLINE + "Agent state is loaded";
-		}
-		#endregion
-		#region OUTPUT
-		/// <summary>
-		/// The parameters hide the instance fields of the same names. StateFromTaskInfo passes the
-		/// fields themselves, and blockOUs and bBlockOU are never loaded here, so they report their
-		/// defaults.
-		/// </summary>
-		public void ConfigFromTaskInfo(string domainName, string blockOUs, string accessOfUsers, string accessOfUsersNames, 
-                        string disabledUsers, string disabledUsersNames,
-                        string exclComps, string exclCompsNames)
-		{            
-      state.Configuration.Section = USBBlockerState.GPOConfiguration.Common.ToString();
-			state.Configuration.Time = DateTime.Now.ToUniversalTime().ToString(XSGlobals.sDateFormat);
-			state.Configuration.Block = bBlock;
-			state.Configuration.DomainName = domainName;
-			state.Configuration.SupportedDevClasses = supportedDevTypes;
-			state.Configuration.BlockDevClasses = chosenDevTypes;
-			state.Configuration.BlockOU = bBlockOU;
-			state.Configuration.BlockOUs = blockOUs;
-			state.Configuration.TamperingProtection = bTampering;
-			state.Configuration.UseAccessByPasscode = bUseTempAccess;
-			state.Configuration.AccessByPasscode = tempAccess;
-      state.Configuration.UseBlockMessage = bBlockMessage;
-			state.Configuration.BlockMessage = strBlockMessage;
-			state.Configuration.DriverConfig = DrvConfig;
-      state.Configuration.AuditingEvents = PrivaLio.Convert.HashToString(hsAuditingEvents);
-      state.Configuration.UseSpecifiedUsers = bUseAccessOfUsers;
-      state.Configuration.SpecifiedUsers.SIDs = accessOfUsers;
-      state.Configuration.SpecifiedUsers.Names = accessOfUsersNames;
-      state.Configuration.DisabledUsers.SIDs = disabledUsers;
-      state.Configuration.DisabledUsers.Names = disabledUsersNames;
-      state.Configuration.UseExcludedComputers = bExclComp;
-      state.Configuration.ExcludedComputers.SIDs = exclComps;
-      // Only the text after the last '}' is reported. For example, "{a}{b}PC1" gives "PC1". When
-      // there is no '}', LastIndexOf returns -1 and the whole string is kept.
-      int lastInd = exclCompsNames.LastIndexOf("}");
-      state.Configuration.ExcludedComputers.Names = exclCompsNames.Substring(lastInd + 1);
-      state.Configuration.UseBWLists = bUseBWLists;
-
-      //black & white
-      state.Configuration.BlackDevices.Clear();
-      state.Configuration.WhiteDevices.Clear();
-      if(bUseBWLists)
-      {
-        foreach(BWDevice bwd in lstBlack)
-        {
-          // Each device is copied into the separate AgentState type, so the state object does not
-          // share the loader's BWDevice instances.
-          PrivaLio.AgentState.BWDevice newState = new PrivaLio.AgentState.BWDevice(bwd.Type, bwd.Id, bwd.SerialNumber, bwd.Port, bwd.User);
-          newState.Enable = bwd.Enable;
-          state.Configuration.BlackDevices.Add(newState);
-        }
-        foreach(BWDevice bwd in lstWhite)
-        {
-          PrivaLio.AgentState.BWDevice newState = new PrivaLio.AgentState.BWDevice(bwd.Type, bwd.Id, bwd.SerialNumber, bwd.Port, bwd.User);
-          newState.Enable = bwd.Enable;
-          state.Configuration.WhiteDevices.Add(newState);
-        }
-      }
 		}
 		#endregion
   }

@@ -1,0 +1,53 @@
+using System;
+using System.Diagnostics;
+
+/// <summary>
+/// Who the agent is (its event source and folder) and the tags its trace lines start with.
+/// </summary>
+internal static class AgentIdentity
+{
+    /// <summary>
+    /// Event source of the blocker's own audit events.
+    /// </summary>
+    public static string Agent
+    {
+        get { return UBSharedLibrary.InterfaceUB.UBAgent.productEventSource; }
+    }
+
+    /// <summary>
+    /// The agent's folder, ending with a separator.
+    /// </summary>
+    public static string lo = AppDomain.CurrentDomain.BaseDirectory;
+
+    /// <summary>
+    /// "[Method] " of the method that called the caller of Tag.
+    /// </summary>
+    static string Tag()
+    {
+        return "[" + new StackTrace().GetFrame(2).GetMethod().Name + "] ";
+    }
+
+    public static string GetCallerName() { return Tag(); }
+
+    public static string GetLogPrefix() { return Tag(); }
+
+    public static string lz() { return Tag(); }
+
+    public static string DescribeException(Exception ex)
+    {
+        return ex.GetType().FullName + ": " + ex.Message + Environment.NewLine + ex.StackTrace;
+    }
+
+    /// <summary>
+    /// The exception with its calling method and, when given, what the caller was doing.
+    /// </summary>
+    public static string mb(Exception ex, string info)
+    {
+        return Tag() + (string.IsNullOrEmpty(info) ? string.Empty : info + Environment.NewLine) + DescribeException(ex);
+    }
+
+    public static string ma(Exception ex)
+    {
+        return Tag() + DescribeException(ex);
+    }
+}
