@@ -175,6 +175,7 @@ public sealed class PowerActionService
         switch (powerAction)
         {
             case PowerEnum.Sleep:
+            case PowerEnum.StandBy:
                 {
                     Trace.TraceInformation(StringResources.GetString(787206167) + powerAction);
                     // Arguments are force = false and disableWakeEvent = false, so other
@@ -184,6 +185,7 @@ public sealed class PowerActionService
                     break;
                 }
             case PowerEnum.Hibernate:
+            case PowerEnum.HibernateOrStand:
                 {
                     Trace.TraceInformation(StringResources.GetString(787206167) + powerAction);
                     bState = Application.SetSuspendState(PowerState.Hibernate, false, false);

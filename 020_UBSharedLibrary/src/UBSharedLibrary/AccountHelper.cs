@@ -48,7 +48,7 @@ namespace UBSharedLibrary
 		{
 			if (InList(list, user.User.Value) || InList(list, user.Name))
 				return true;
-			foreach (IdentityReference group in user.Groups)
+			foreach (IdentityReference group in user.Groups ?? new IdentityReferenceCollection())
 			{
 				if (InList(list, group.Value))
 					return true;
