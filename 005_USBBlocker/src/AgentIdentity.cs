@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 
 /// <summary>
 /// Who the agent is (its event source and folder) and the tags its trace lines start with.
@@ -20,17 +21,21 @@ internal static class AgentIdentity
     public static string lo = AppDomain.CurrentDomain.BaseDirectory;
 
     /// <summary>
-    /// "[Method] " of the method that called the caller of Tag.
+    /// "[Method] " of the method that called the caller of Tag (none of them is inlined).
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     static string Tag()
     {
         return "[" + new StackTrace().GetFrame(2).GetMethod().Name + "] ";
     }
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static string GetCallerName() { return Tag(); }
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static string GetLogPrefix() { return Tag(); }
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static string lz() { return Tag(); }
 
     public static string DescribeException(Exception ex)
@@ -41,11 +46,13 @@ internal static class AgentIdentity
     /// <summary>
     /// The exception with its calling method and, when given, what the caller was doing.
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static string mb(Exception ex, string info)
     {
         return Tag() + (string.IsNullOrEmpty(info) ? string.Empty : info + Environment.NewLine) + DescribeException(ex);
     }
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static string ma(Exception ex)
     {
         return Tag() + DescribeException(ex);

@@ -15,18 +15,18 @@ internal sealed class RegistryWatcher
     const int REG_NOTIFY_CHANGE_LAST_SET = 0x4;
 
     [DllImport("advapi32.dll", CharSet = CharSet.Unicode)]
-    static extern int RegOpenKeyEx(UIntPtr hKey, string subKey, int options, int samDesired, out UIntPtr result);
+    static extern int RegOpenKeyEx(IntPtr hKey, string subKey, int options, int samDesired, out IntPtr result);
 
     [DllImport("advapi32.dll")]
-    static extern int RegNotifyChangeKeyValue(UIntPtr hKey, bool watchSubtree, int notifyFilter, IntPtr hEvent, bool asynchronous);
+    static extern int RegNotifyChangeKeyValue(IntPtr hKey, bool watchSubtree, int notifyFilter, IntPtr hEvent, bool asynchronous);
 
-    readonly UIntPtr hive;
+    readonly IntPtr hive;
     readonly string subKey;
     event EventHandler changed;
 
     public RegistryWatcher(RegistryHive hive, string subKey)
     {
-        this.hive = new UIntPtr(unchecked((uint)hive));
+        this.hive = new IntPtr((int)hive);
         this.subKey = subKey;
     }
 
@@ -40,7 +40,7 @@ internal sealed class RegistryWatcher
     /// </summary>
     public void Start()
     {
-        UIntPtr key;
+        IntPtr key;
         int error = RegOpenKeyEx(hive, subKey, 0, KEY_NOTIFY, out key);
         if (error != 0)
             throw new System.ComponentModel.Win32Exception(error);
@@ -49,7 +49,7 @@ internal sealed class RegistryWatcher
         thread.Start();
     }
 
-    void Watch(UIntPtr key)
+    void Watch(IntPtr key)
     {
         using (AutoResetEvent signal = new AutoResetEvent(false))
         {
