@@ -1,5 +1,6 @@
 #define TRACE
 #pragma warning disable 1591
+using UBSharedLibrary;
 
 /// <summary>
 /// Wraps one member of a SetupAPI device information set. Most fields are read once in the
@@ -7,7 +8,7 @@
 /// accepted.
 /// </summary>
 public sealed class DeviceNode {
-    private SetupApi.DevInfoData devInfoData;
+    private SetupAPI.SP_DEVINFO_DATA devInfoData;
     public readonly int devInst;
     public readonly int parentDevInst;
     public readonly int deviceInfoSet;
@@ -31,18 +32,18 @@ public sealed class DeviceNode {
     public bool isEnabled = false;
     public string lastWarning = string.Empty;
     public string lastError = string.Empty;
-    public ParsedEntry driverDetails = new ParsedEntry(EmbeddedStrings.GetString(-1869974624));
+    public USBInterfaceInfo driverDetails = new USBInterfaceInfo(EmbeddedStrings.GetString(-1869974624));
 
     /// <summary>
     /// memberIndex is the zero-based position in the set passed to SetupDiEnumDeviceInfo.
     /// </summary>
     public DeviceNode(int infoSet, int memberIndex) {
         deviceInfoSet = infoSet;
-        devInfoData = new SetupApi.DevInfoData();
+        devInfoData = new SetupAPI.SP_DEVINFO_DATA();
         // SetupAPI requires cbSize to be set before the structure is passed in, so this must come
         // before the enumeration call.
         devInfoData.cbSize = System.Runtime.InteropServices.Marshal.SizeOf((object) devInfoData);
-        enumStatus = SetupApi.SetupDiEnumDeviceInfo (infoSet, memberIndex, ref devInfoData);
+        enumStatus = SetupAPI.SetupDiEnumDeviceInfo (infoSet, memberIndex, ref devInfoData);
         // A return of 1 means the member exists at this index. Any other value leaves devInst at 0
         // and every string field null.
         if (enumStatus == 1) {
@@ -50,22 +51,22 @@ public sealed class DeviceNode {
             // This uses devInfoData.DevInst, which is already filled in by the enumeration call.
             // On failure the parent stays at -1.
             parentDevInst = GetParentDevInst();
-            friendlyName = GetDeviceProperty (SetupApi.DeviceProperty.FriendlyName);
-            classGuid = GetDeviceProperty (SetupApi.DeviceProperty.ClassGUID);
-            enumeratorName = GetDeviceProperty (SetupApi.DeviceProperty.EnumeratorName);
+            friendlyName = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_FRIENDLYNAME);
+            classGuid = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_CLASSGUID);
+            enumeratorName = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_ENUMERATOR_NAME);
             isValidEnumerator = IsValidEnumeratorName(enumeratorName);
-            deviceClass = GetDeviceProperty (SetupApi.DeviceProperty.Class);
+            deviceClass = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_CLASS);
             isValidClass = IsValidClassName(deviceClass);
             // Only devices with an accepted enumerator get their description, IDs, removable flag
             // and alias match read. For the others these keep their defaults.
             if (isValidEnumerator) {
-                deviceDescription = GetDeviceProperty (SetupApi.DeviceProperty.DeviceDescription);
-                driverName = GetDeviceProperty (SetupApi.DeviceProperty.Driver);
-                hardwareId = GetDeviceProperty (SetupApi.DeviceProperty.HardwareID);
-                physicalDeviceName = GetDeviceProperty (SetupApi.DeviceProperty.PhysicalDeviceObjectName);
-                locationInfo = GetDeviceProperty (SetupApi.DeviceProperty.LocationInformation);
+                deviceDescription = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_DEVICEDESC);
+                driverName = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_DRIVER);
+                hardwareId = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_HARDWAREID);
+                physicalDeviceName = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_PHYSICAL_DEVICE_OBJECT_NAME);
+                locationInfo = GetDeviceProperty (SetupAPI.RegPropertyType.SPDRP_LOCATION_INFORMATION);
                 var deviceId = GetDeviceIdString();
-                driverDetails = new ParsedEntry(deviceId);
+                driverDetails = new USBInterfaceInfo(deviceId);
                 isRemovable = IsRemovableDevice();
                 FindMatchingDevice();
             }
@@ -114,7 +115,7 @@ public sealed class DeviceNode {
         return (name.Length >= 3) && name.ToUpper().StartsWith(EmbeddedStrings.GetString(-1869974643));
     }
 
-    public SetupApi.DevInfoData GetDevInfoData() {
+    public SetupAPI.SP_DEVINFO_DATA GetDevInfoData() {
         return devInfoData;
     }
 
@@ -123,11 +124,11 @@ public sealed class DeviceNode {
     /// is whatever the buffer's Value yields for an unfilled buffer. The 1024 passed in is the
     /// buffer size given to the call.
     /// </summary>
-    public string GetDeviceProperty(SetupApi.DeviceProperty property) {
+    public string GetDeviceProperty(SetupAPI.RegPropertyType property) {
         var requiredSize = 0;
-        SetupApi.PropertyBuffer buffer = new SetupApi.PropertyBuffer();
-        SetupApi.SetupDiGetDeviceRegistryProperty(deviceInfoSet, ref devInfoData, property, null, ref buffer, 1024, ref requiredSize);
-        var value = buffer.Value;
+        SetupAPI.DATA_BUFFER buffer = new SetupAPI.DATA_BUFFER();
+        SetupAPI.SetupDiGetDeviceRegistryProperty(deviceInfoSet, ref devInfoData, property, null, ref buffer, 1024, ref requiredSize);
+        var value = buffer.Buffer;
         return value;
     }
 
@@ -138,7 +139,7 @@ public sealed class DeviceNode {
     public int GetDeviceStatus() {
         var status = 0;
         var problem = 0;
-        SetupApi.CM_Get_DevNode_Status(ref status, ref problem, devInfoData.DevInst, 0);
+        SetupAPI.CM_Get_DevNode_Status(ref status, ref problem, devInfoData.DevInst, 0);
         return status;
     }
 
@@ -148,14 +149,14 @@ public sealed class DeviceNode {
     public int GetProblemCode() {
         var status = 0;
         var problem = 0;
-        SetupApi.CM_Get_DevNode_Status(ref status, ref problem, devInfoData.DevInst, 0);
+        SetupAPI.CM_Get_DevNode_Status(ref status, ref problem, devInfoData.DevInst, 0);
         return problem;
     }
 
     private bool IsRemovableDevice() {
         var status = 0;
         var problem = 0;
-        SetupApi.CM_Get_DevNode_Status(ref status, ref problem, devInfoData.DevInst, 0);
+        SetupAPI.CM_Get_DevNode_Status(ref status, ref problem, devInfoData.DevInst, 0);
         // 16384 is 0x4000, the DN_REMOVABLE status bit.
         return (status & 16384) != 0;
     }
@@ -163,7 +164,7 @@ public sealed class DeviceNode {
     public bool IsAwaitingRemoval() {
         var status = 0;
         var problem = 0;
-        SetupApi.CM_Get_DevNode_Status(ref status, ref problem, devInfoData.DevInst, 0);
+        SetupAPI.CM_Get_DevNode_Status(ref status, ref problem, devInfoData.DevInst, 0);
         // 47 is CM_PROB_HELD_FOR_EJECT, meaning the device has already been prepared for removal.
         return problem == 47;
     }
@@ -176,7 +177,7 @@ public sealed class DeviceNode {
         var parent = -1;
         try {
             int result;
-            if ((result = SetupApi.CM_Get_Parent(ref parent, devInfoData.DevInst, 0)) != 0)
+            if ((result = SetupAPI.CM_Get_Parent(ref parent, devInfoData.DevInst, 0)) != 0)
                 throw new System.ComponentModel.Win32Exception(result);
         } catch (System.Exception exception) {
             var message = EmbeddedStrings.GetString (-1869974649) + System.Environment.NewLine;
@@ -193,7 +194,7 @@ public sealed class DeviceNode {
         var buffer = new System.Text.StringBuilder(4096);
         int result;
         // The buffer starts with 4096 characters, and its Capacity is passed as the length limit.
-        if ((result = SetupApi.CM_Get_Device_ID(devInfoData.DevInst, buffer, buffer.Capacity, 0)) != 0)
+        if ((result = SetupAPI.CM_Get_Device_ID(devInfoData.DevInst, buffer, buffer.Capacity, 0)) != 0)
             return EmbeddedStrings.GetString(-1869974552) + result.ToString();
         return buffer.ToString();
     }
@@ -219,13 +220,13 @@ public sealed class DeviceNode {
                     return string.Empty;
                 System.Diagnostics.Trace.TraceInformation(EmbeddedStrings.GetString(-1869974537) + classGuid);
                 var vetoName = new System.Text.StringBuilder(1024);
-                SetupApi.VetoType vetoType;
+                SetupAPI.PNP_VETO_TYPE vetoType;
                 int result;
                 // A nonzero CONFIGRET and a veto are both turned into exceptions, so both reach
                 // the single catch below.
-                if ((result = SetupApi.CM_Request_Device_Eject(GetDevInfoData().DevInst, out vetoType, vetoName, vetoName.Capacity, 0)) != 0)
+                if ((result = SetupAPI.CM_Request_Device_Eject(GetDevInfoData().DevInst, out vetoType, vetoName, vetoName.Capacity, 0)) != 0)
                     throw new System.ComponentModel.Win32Exception(result);
-                if (vetoType != SetupApi.VetoType.Ok) {
+                if (vetoType != SetupAPI.PNP_VETO_TYPE.Ok) {
                     var vetoMessage = EmbeddedStrings.GetString(-1869974995) + vetoType.ToString();
                     throw new System.Exception(vetoMessage);
                 }
@@ -258,11 +259,11 @@ public sealed class DeviceNode {
             report = report + System.Environment.NewLine + EmbeddedStrings.GetString(-1869974976) + alias;
             report = report + System.Environment.NewLine + EmbeddedStrings.GetString(-1869974867) + GetProblemCode();
             report = report + System.Environment.NewLine + EmbeddedStrings.GetString(-1869974852) + GetDeviceStatus();
-            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974862) + driverDetails.FileName;
-            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974912) + driverDetails.Subject;
-            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974885) + driverDetails.Title;
-            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974802) + driverDetails.Comments;
-            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974814) + driverDetails.Author;
+            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974862) + driverDetails.number;
+            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974912) + driverDetails.pid;
+            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974885) + driverDetails.VendorId;
+            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974802) + driverDetails.prod;
+            report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974814) + driverDetails.VendorName;
             report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974795) + classDescription;
             report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869974820) + busTypeName;
             report += System.Environment.NewLine + EmbeddedStrings.GetString(-1869975254) + lastError;

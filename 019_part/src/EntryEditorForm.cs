@@ -353,14 +353,14 @@ private void DetectNewDevice()
 		else
 		{
 			Trace.WriteLineIf(isDebug, EmbeddedStrings.GetString(-1869983898));
-			string instancePrefix = ReportBuilder.ExtractPrefix(device.driverDetails.InstanceId);
+			string instancePrefix = ReportBuilder.ExtractPrefix(device.driverDetails.number);
 			Trace.WriteLineIf(isDebug, EmbeddedStrings.GetString(-1869983884));
 
 			tbField3.Text = instancePrefix;
-			tbField2.Text = device.driverDetails.ProductId;
+			tbField2.Text = device.driverDetails.pid;
 			tbField1.Text = device.driverDetails.VendorId;
 			tbAllField3.Text = instancePrefix;
-			tbAllField2.Text = device.driverDetails.ProductId;
+			tbAllField2.Text = device.driverDetails.pid;
 			tbAllField1.Text = device.driverDetails.VendorId;
 			// When the device has no friendly name, the title of the matched rule is used as the
 			// description.

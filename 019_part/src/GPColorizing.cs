@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
-public sealed class RegistrySettings
+public sealed partial class RegistrySettings
 {
     public bool TraceEnabled = false, ShowDetails = false;
 
@@ -509,12 +509,12 @@ public static class ReportBuilder
                     // An empty field on the entry acts as a wildcard. Non-empty fields must equal
                     // the device's value ignoring case, and the hardware ID is compared against
                     // ExtractPrefix of the device's ID rather than the full ID.
-                    if ((entry.HardwareId.Length == 0 || entry.HardwareId.ToUpper() == ExtractPrefix(device.driverDetails.HardwareId.ToUpper())) && (entry.Description.Length == 0 || entry.Description.ToUpper() == device.driverDetails.Description.ToUpper()) && (entry.Manufacturer.Length == 0 || entry.Manufacturer.ToUpper() == device.driverDetails.Manufacturer.ToUpper()))
+                    if ((entry.HardwareId.Length == 0 || entry.HardwareId.ToUpper() == ExtractPrefix(device.driverDetails.number.ToUpper())) && (entry.Description.Length == 0 || entry.Description.ToUpper() == device.driverDetails.pid.ToUpper()) && (entry.Manufacturer.Length == 0 || entry.Manufacturer.ToUpper() == device.driverDetails.VendorId.ToUpper()))
                     {
                         flag = true;
                     }
 
-                    Report.Append(Environment.NewLine + entry.HardwareId.ToUpper() + EmbeddedStrings.GetString(-1869981150) + device.driverDetails.HardwareId.ToUpper() + Environment.NewLine + entry.Description.ToUpper() + EmbeddedStrings.GetString(-1869981150) + device.driverDetails.Description.ToUpper() + Environment.NewLine + entry.Manufacturer.ToUpper() + EmbeddedStrings.GetString(-1869981150) + device.driverDetails.Manufacturer.ToUpper());
+                    Report.Append(Environment.NewLine + entry.HardwareId.ToUpper() + EmbeddedStrings.GetString(-1869981150) + device.driverDetails.number.ToUpper() + Environment.NewLine + entry.Description.ToUpper() + EmbeddedStrings.GetString(-1869981150) + device.driverDetails.pid.ToUpper() + Environment.NewLine + entry.Manufacturer.ToUpper() + EmbeddedStrings.GetString(-1869981150) + device.driverDetails.VendorId.ToUpper());
                 }
             }
             catch (Exception ex)

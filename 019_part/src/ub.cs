@@ -135,7 +135,7 @@ internal static class ComputerListing
     /// </summary>
     public static int ListComputers()
     {
-        RegistrySettings settings = Program.PrimaryContext;
+        RegistrySettings settings = Program.SecondaryContext;
         if ((settings.UseLocalCopy == false))
         {
             int result = 0;
