@@ -53,8 +53,10 @@ namespace ConfiguratorUBStyle
                     AgentLocation.CreateDefaultShare(DefaultShareSddl);
                 else
                 {
-                    AgentLocation.WarningSharePermissions(ConfInit.dirUNCShareMsiAgent);
-                    AgentLocation.WarningDirSharePermissions(ConfInit.dirUNCShareMsiAgent);
+                    // \\server\share: the checks read the rights of the share and of its folder as SDDL.
+                    string[] unc = ConfInit.dirUNCShareMsiAgent.TrimStart('\\').Split('\\');
+                    AgentLocation.WarningSharePermissions(AgentLocation.GetPermShareSDDL(unc[0], unc[1]));
+                    AgentLocation.WarningDirSharePermissions(AgentLocation.GetPermDirShareSDDL(unc[0], unc[1]));
                 }
             }
             catch (AgentLocationException e)
