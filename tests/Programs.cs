@@ -16,12 +16,19 @@ namespace Tests
       return folder;
     }
 
+    // A folder holding the SC stand-in under the name Process.Start("SC") looks for; made once.
+    static readonly Lazy<string> scFolder = new Lazy<string>(() =>
+    {
+      string folder = NewFolder();
+      File.Copy(Path.Combine(Output, "SC.exe"), Path.Combine(folder, "SC"));
+      Process.Start("chmod", "+x " + Path.Combine(folder, "SC")).WaitForExit();
+      return folder;
+    });
+
     /// <summary>Runs exe with arguments; the SC stand-in is on PATH and backslash paths map to folders.</summary>
     public static int Run(string exe, string arguments)
     {
-      string path = NewFolder();
-      File.Copy(Path.Combine(Output, "SC.exe"), Path.Combine(path, "SC"));
-      Process.Start("chmod", "+x " + Path.Combine(path, "SC")).WaitForExit();
+      string path = scFolder.Value;
       ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments);
       start.UseShellExecute = false;
       start.EnvironmentVariables["MONO_IOMAP"] = "all";
