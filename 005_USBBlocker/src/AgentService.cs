@@ -144,9 +144,7 @@ public sealed class AgentService : ServiceBase
         }
         catch (Exception e)
         {
-            if (e.ToString() != lastScanError)
-                Trace.TraceError("Agent: device scan: stopped: " + e);
-            lastScanError = e.ToString();
+            TraceChanged("device scan", e, ref lastScanError);
         }
         finally
         {
@@ -168,10 +166,19 @@ public sealed class AgentService : ServiceBase
         }
         catch (Exception e)
         {
-            if (e.ToString() != lastPowerError)
-                Trace.TraceError("Agent: power check: stopped: " + e);
-            lastPowerError = e.ToString();
+            TraceChanged("power check", e, ref lastPowerError);
         }
+    }
+
+    /// <summary>
+    /// Traces a periodic part's failure when it differs from the part's last one.
+    /// </summary>
+    static void TraceChanged(string part, Exception e, ref string last)
+    {
+        string text = e.ToString();
+        if (text != last)
+            Trace.TraceError("Agent: " + part + ": stopped: " + text);
+        last = text;
     }
 
     protected override void OnStop()
