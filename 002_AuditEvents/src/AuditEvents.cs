@@ -499,7 +499,7 @@ CREATE TABLE dbo.tblEventsData(
 GO
 INSERT INTO dbo.tblEventsData
 	([EventID],[Description])
-	VALUES {0};");
+	VALUES");
                 List<string> keys = new List<string>();
                 var enm = LocalizedStrings.GetResourceManager().GetResourceSet(CultureInfo.CurrentCulture, true, true).GetEnumerator();
 
@@ -514,7 +514,7 @@ INSERT INTO dbo.tblEventsData
                         sbEventsScript.Append(string.Format(@"
 	({0}, '{1}'),", m.Value, LocalizedStrings.GetResourceManager().GetString(key).Replace("\'", "\'\'")));
                 }
-                return sbEventsScript.ToString().Trim();
+                return sbEventsScript.ToString().Trim().TrimEnd(',') + ";";
             }
         }
     }
