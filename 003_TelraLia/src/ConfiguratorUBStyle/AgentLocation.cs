@@ -236,7 +236,17 @@ namespace ConfiguratorUBStyle
                 if (string.IsNullOrEmpty(strSecurityDescriptor))
                     throw new System.ArgumentException("Invalid SDDL string", "strSecurityDescriptor");
                 string strly = ServerString(strServer);
-                COM_Helper.NetWrap.Share_info_502 sinf = new COM_Helper.NetWrap.Share_info_502();
+                IntPtr ptrCur = IntPtr.Zero;
+                int iGet = NetShareGetInfo(new StringBuilder(strly), strShareName, 502, ref ptrCur);
+                if (iGet != 0)
+                {
+                    AgentLocationException exGet = new AgentLocationException(string.Empty);
+                    exGet.Source = AgentLocationException.Sources.SetSharePermission.ToString();
+                    exGet.NetError = iGet;
+                    throw exGet;
+                }
+                COM_Helper.NetWrap.Share_info_502 sinf = (COM_Helper.NetWrap.Share_info_502)Marshal.PtrToStructure(ptrCur, typeof(COM_Helper.NetWrap.Share_info_502));
+                COM_Helper.NetWrap.NetApiBufferFree(ptrCur);
 
                 IntPtr securityDescriptorBuffer = IntPtr.Zero;
                 int securityDescriptorSize = 0;
