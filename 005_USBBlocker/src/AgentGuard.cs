@@ -71,6 +71,12 @@ public static class AgentGuard
         if (TelraLia.InterfaceUBAgent.ubTi.bTampering && TelraLia.InterfaceUBAgent.IsWorking && TelraLia.InterfaceUBAgent.Licensed)
         {
             RestoreProtection(true);
+            Process[] processes = Process.GetProcessesByName(StringResources.GetString(787216147));
+            if (processes.Length > 0)
+            {
+                processes[0].EnableRaisingEvents = true;
+                processes[0].Exited += new EventHandler(OnProcessExited);
+            }
         }
     }
 
@@ -133,6 +139,7 @@ public static class AgentGuard
                             {
                                 Trace.TraceInformation(StringResources.GetString(787214593) + service.Status.ToString());
                                 service.Stop();
+                                service.WaitForStatus(ServiceControllerStatus.Stopped);
                             }
                             catch (Exception ex)
                             {
@@ -142,6 +149,7 @@ public static class AgentGuard
                         try
                         {
                             service.Start();
+                            service.WaitForStatus(ServiceControllerStatus.Running);
                         }
                         catch (Exception ex)
                         {
