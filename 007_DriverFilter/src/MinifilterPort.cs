@@ -28,6 +28,8 @@ static class MinifilterPort
     private const int HResultNoWaiterForReply = -2145452000;
     // Win32 error returned when the completion port has been closed
     private const int ErrorInvalidHandle = 6;
+    // Win32 error returned when the completion port is closed during a pending wait
+    private const int ErrorAbandonedWait0 = 735;
 
     /// <summary>
     /// Returns the minifilter communication port handle.
@@ -354,9 +356,9 @@ static class MinifilterPort
                 {
                     // The completion port closed on purpose is not an error
                     result = Marshal.GetLastWin32Error();
-                    // Error 6 is expected when Shutdown closes the completion port. Only other
-                    // errors are stored as a failure.
-                    if (result != ErrorInvalidHandle)
+                    // Errors 6 and 735 are expected when Shutdown closes the completion port. Only
+                    // other errors are stored as a failure.
+                    if (result != ErrorInvalidHandle && result != ErrorAbandonedWait0)
                     {
                         PortState.FailWith(ResourceStrings.GetString(-1071309293));
                         Logger.LogWrite(ResourceStrings.GetString(-1071309110), ResourceStrings.GetString(-1071309138) + result.ToString(CultureInfo.InvariantCulture));
@@ -486,7 +488,7 @@ static class MinifilterPort
                 else
                 {
                     // No reply expected: queue a copy of the message for the receive workers
-                    MessageBufferPool.ReturnBuffer(ptr, MessageLayout.AllocationSize);
+                    MessageBufferPool.ReturnBuffer(ptr, MessageLayout.AllocationSize - MessageLayout.RequestHeaderOffset);
                 }
 
                 // Cleansing the message buffer
