@@ -130,6 +130,7 @@ namespace Tests
       GPOManager manager = new GPOManager(name, "");
       Assert.Null(manager.RestoreGPO(true));
       manager.BackupGPO(true);
+      new GPOManager(NewName(), "").BackupGPO(false);
       manager.gpo.Delete();
       Assert.Null(new GPOManager(name, "", false).gpo);
 

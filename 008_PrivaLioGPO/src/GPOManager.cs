@@ -319,7 +319,7 @@ namespace PrivaLio.GPO
             object cancel;
             Trace.TraceInformation("Try to backup GPO.");
             // Backs up into the shared GPOBackup folder. With eraseOld false, older backups stay,
-            // and the most-recent search in RestoreGPO picks among them.
+            // and RestoreGPO picks this policy's most recent one among them.
             result = gpo.Backup(podirname, "", ref progress, out cancel);
             result.OverallStatus();
             for (int ii = 0; ii < result.Status.Count; ii++)
@@ -370,8 +370,8 @@ namespace PrivaLio.GPO
             GPMSearchCriteria criteria = g_IGpm.CreateSearchCriteria();
 
             Trace.TraceInformation("criteria=" + criteria.ToString());
-            // Only the most recent backup in the folder is searched for; it may belong to any
-            // policy stored there.
+            // Only the most recent backup of this policy in the folder is searched for.
+            criteria.Add(g_ConstantsInterface.SearchPropertyGPOID, g_ConstantsInterface.SearchOpEquals, gpo.ID);
             criteria.Add(g_ConstantsInterface.SearchPropertyBackupMostRecent, g_ConstantsInterface.SearchOpEquals, true);
 
             GPMBackupCollection gpoBackups = gbd.SearchBackups(criteria);
@@ -550,7 +550,7 @@ namespace PrivaLio.GPO
                 while ((sOneLine = sr.ReadLine()) != null)
                 {
                     var sOneLineTemp = sOneLine.Replace("\0", string.Empty);
-                    if (sOneLineTemp.StartsWith(admFileName + ",{"))
+                    if (sOneLineTemp.StartsWith(admFileName + ","))
                     {
                         Trace.TraceInformation("String already exist, line: " + sOneLine);
                         // Unlike the enable path there is no break here, so every matching line is
@@ -971,6 +971,7 @@ namespace PrivaLio.GPO
             while (acl != null)
             {
                 List<string> removedUserList = new List<string>();
+                List<IADsAccessControlEntry> removedAces = new List<IADsAccessControlEntry>();
                 foreach (IADsAccessControlEntry ace in acl)
                 {
                     string trustee = ace.Trustee;
@@ -986,9 +987,14 @@ namespace PrivaLio.GPO
                         Trace.TraceInformation("Removing ace acc=[{0}], users=[{1}]", ace.AccessMask, ace.Trustee);
                         removedUserList.Add(trustee);
 
-                        acl.RemoveAce(ace);
+                        removedAces.Add(ace);
                         ++removedACE;
                     }
+                }
+
+                foreach (IADsAccessControlEntry ace in removedAces)
+                {
+                    acl.RemoveAce(ace);
                 }
 
                 StringBuilder errors = new StringBuilder();

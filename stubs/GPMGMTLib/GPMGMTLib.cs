@@ -16,7 +16,7 @@ using ActiveDs;
 
 namespace GPMGMTLib
 {
-  public enum GPMSearchProperty { GPODisplayName, BackupMostRecent }
+  public enum GPMSearchProperty { GPODisplayName, GPOID, BackupMostRecent }
 
   public enum GPMSearchOperation { OpEquals }
 
@@ -50,6 +50,7 @@ namespace GPMGMTLib
     public int UseAnyDC => 1;
     public int DoNotValidateDC => 1;
     public GPMSearchProperty SearchPropertyGPODisplayName => GPMSearchProperty.GPODisplayName;
+    public GPMSearchProperty SearchPropertyGPOID => GPMSearchProperty.GPOID;
     public GPMSearchProperty SearchPropertyBackupMostRecent => GPMSearchProperty.BackupMostRecent;
     public GPMSearchOperation SearchOpEquals => GPMSearchOperation.OpEquals;
   }
@@ -281,6 +282,9 @@ namespace GPMGMTLib
         .Where(backup => File.Exists(backup + @"\backup.xml"))
         .Select(backup => new GPMBackup(backup, Files.Read<BackupRecord>(backup + @"\backup.xml")))
         .OrderByDescending(backup => backup.Record.Time);
+      string gpoId = (string)criteria[GPMSearchProperty.GPOID];
+      if (gpoId != null)
+        backups = backups.Where(backup => string.Equals(backup.GPOID, gpoId, StringComparison.OrdinalIgnoreCase));
       if (true.Equals(criteria[GPMSearchProperty.BackupMostRecent]))
         backups = backups.GroupBy(backup => backup.GPOID).Select(group => group.First());
       return new GPMBackupCollection(backups);
