@@ -38,7 +38,8 @@ namespace IPC
 					// Blocks the constructor until a client connects, since no OVERLAPPED is
 					// passed; the single instance limit allows one partner.
 					bool Res = NamedPipeHelper.ConnectNamedPipe(Pipe, IntPtr.Zero);
-					if (!Res)
+					// ERROR_PIPE_CONNECTED (535): the client connected before the call, which is success.
+					if (!Res && Marshal.GetLastWin32Error() != 535)
 					{
 						int Error = Marshal.GetLastWin32Error();
 						this.Error = "Init (ConnectNamedPipe): " + Error.ToString();
