@@ -39,9 +39,11 @@ namespace MoveWoW6432
                     // Each entry pairs by index with valueNames. All values are read up front
                     // because the source key is closed before the copy.
                     object[] rvalues = new object[valueNames.Length];
+                    RegistryValueKind[] rkinds = new RegistryValueKind[valueNames.Length];
                     for (int i = 0; i < valueNames.Length; i++)
                     {
-                        rvalues[i] = rk.GetValue(valueNames[i]);
+                        rvalues[i] = rk.GetValue(valueNames[i], null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+                        rkinds[i] = rk.GetValueKind(valueNames[i]);
                     }
                     rk.Close();
                     IdentityReference ir = new NTAccount(WindowsIdentity.GetCurrent().Name);
@@ -54,7 +56,7 @@ namespace MoveWoW6432
                     {
                         for (int i = 0; i < valueNames.Length; i++)
                         {
-                            rkw6432.SetValue(valueNames[i], rvalues[i]);
+                            rkw6432.SetValue(valueNames[i], rvalues[i], rkinds[i]);
                         }
                         // The rules are applied again after all the values are written.
                         rkw6432.SetAccessControl(rs);
