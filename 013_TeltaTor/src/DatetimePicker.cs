@@ -12,7 +12,10 @@ namespace TeltaTor {
         public DatetimePicker() {
             InitializeComponent();
         }
-        public static readonly System.Windows.DependencyProperty PrefixProperty = System.Windows.DependencyProperty.Register(c.ae(1168476276), typeof(string), typeof(DatetimePicker), null);
+        public static readonly System.Windows.DependencyProperty PrefixProperty = System.Windows.DependencyProperty.Register(c.ae(1168476276), typeof(string), typeof(DatetimePicker), new System.Windows.PropertyMetadata(OnPrefixChanged));
+        private static void OnPrefixChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e) {
+            ((DatetimePicker)d).prefixText.Text = (string)e.NewValue;
+        }
         public System.Nullable<System.DateTime> DateTime {
             // Returns null unless both selectors hold a value.
             get {
@@ -42,10 +45,10 @@ namespace TeltaTor {
         }
         public string Prefix {
             get {
-                return prefixText.Text;
+                return (string)GetValue(PrefixProperty);
             }
             set {
-                prefixText.Text = value;
+                SetValue(PrefixProperty, value);
             }
         }
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
