@@ -283,7 +283,7 @@ namespace StatusList
             }
             client.GetElementsAsync(MainGrid.CurrentPage, MainGrid.ViewCount, temp, searchString,
                                     MainGrid.FilterState);
-            client.RowsCountAsync(MainGrid.SearchFilter, MainGrid.FilterState);
+            client.RowsCountAsync(searchString, MainGrid.FilterState);
             client.CloseAsync();
         }
 
@@ -414,6 +414,11 @@ namespace StatusList
 
         void client_GetElementsToRefreshCompleted(object sender, GetElementsCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                m_log.WriteLine(e.Error.Message);
+                return;
+            }
             MainGrid.Elements = Convert(e.Result);
             MainGrid.StartWainingAnimation();
 
