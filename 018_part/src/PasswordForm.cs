@@ -210,14 +210,14 @@ public sealed class PasswordForm : Form
     }
 
     /// <summary>
-    /// Returns Yes without a prompt once a code has been accepted; otherwise the user must confirm
+    /// Returns Yes without a prompt while no code has been accepted; otherwise the user must confirm
     /// with Yes.
     /// </summary>
     private DialogResult isClosingQuestion()
     {
         DialogResult result = DialogResult.Yes;
 
-        if (false == isTDA)
+        if (true == isTDA)
         {
             result = ShowYesNo(LocalizedStrings.GetMessage02());
         }
@@ -353,7 +353,7 @@ public sealed class PasswordForm : Form
                
                 if (accepted == true)
                 {                        
-                    // isTDA set to true suppresses the close confirmation, since a close now
+                    // isTDA set to true makes a close ask for confirmation, since a close now
                     // withdraws an access the user holds.
                     isTDA = true;
                     label5.Text = LocalizedStrings.GetMessage08();
@@ -386,8 +386,8 @@ public sealed class PasswordForm : Form
         }
         catch (RemotingException ex)
         {
-            // Any failure reaching the agent counts as not validated, so a close will ask for
-            // confirmation again.
+            // Any failure reaching the agent counts as not validated, so a close will not ask for
+            // confirmation.
             isTDA = false;
             label5.Text = LocalizedStrings.GetMessage07();
             Trace.TraceInformation(ex.ToString());
@@ -441,7 +441,7 @@ public sealed class PasswordForm : Form
 
     private void PasswordForm_FormClosing(object sender, FormClosingEventArgs e)
     {            
-        // Closing is confirmed only while no code has been accepted; after acceptance
+        // Closing is confirmed only once a code has been accepted; before acceptance
         // isClosingQuestion returns Yes without asking, and the access is withdrawn on every
         // confirmed close.
         if (isClosingQuestion() != DialogResult.Yes)
