@@ -497,7 +497,8 @@ private void SaveEntry(ListKind kind)
 	{
 		// In edit mode only the row being edited is compared. An identical copy elsewhere in the
 		// list is not detected.
-		exists = IsSameEntry(targetList, selectedIndex);
+		ListViewItem.ListViewSubItemCollection sub = targetList.Items[selectedIndex].SubItems;
+		exists = sub[1].Text == GetField1Value() && sub[2].Text == GetField2Value() && sub[3].Text == GetField3Value() && sub[4].Text == tbDescription.Text;
 		targetList.Items[selectedIndex].Selected = true;
 	}//- editing
 
