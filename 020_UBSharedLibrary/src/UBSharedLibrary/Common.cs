@@ -305,6 +305,8 @@ namespace UBSharedLibrary
 							throw new Win32Exception(ejectResult);
 						}
 					}
+					else if (vetoType == SetupAPI.PNP_VETO_TYPE.Ok)
+						throw new Win32Exception(ejectResult);
 
 				}
 				if (vetoType != SetupAPI.PNP_VETO_TYPE.Ok)
