@@ -299,7 +299,7 @@ public class ListUSBDevices
             {
                 CloseThread = true;
                 //// Creating WMI event, which looks for log-on and log-off session change events
-                WqlEventQuery wmiQuery = new WqlEventQuery("Win32_LogonSession", new TimeSpan(0, 0, 1), "(LogonType = 2 or LogonType = 10) or TargetInstance.LogonType = 2 or TargetInstance.LogonType = 10");
+                WqlEventQuery wmiQuery = new WqlEventQuery("__InstanceOperationEvent", new TimeSpan(0, 0, 1), "TargetInstance ISA 'Win32_LogonSession' and (TargetInstance.LogonType = 2 or TargetInstance.LogonType = 10)");
                 mngWaitApplicationStart.Query = wmiQuery;
                 mngWaitApplicationStart.Options.Timeout = new TimeSpan(0, 0, 30);
                 ManagementBaseObject nextIn = null;
@@ -368,10 +368,10 @@ public class ListUSBDevices
                 string retVal = string.Empty;
                 try
                 {
-                    // A zero server handle means the local server. A failed call leaves buffer at
-                    // zero, which PtrToStringUTF8 would then read from.
-                    WTSQuerySessionInformation(IntPtr.Zero, sessionId, wtsInfoClass, out buffer, out strLen);
-                    retVal = PtrToStringUTF8(buffer, strLen);
+                    // A zero server handle means the local server. A failed call or an empty
+                    // result leaves retVal empty.
+                    if (WTSQuerySessionInformation(IntPtr.Zero, sessionId, wtsInfoClass, out buffer, out strLen) && strLen > 0)
+                        retVal = PtrToStringUTF8(buffer, strLen);
                 }
                 finally
                 {
@@ -507,6 +507,11 @@ public class ListUSBDevices
                             // Each buffer is freed in the finally block, including on the path
                             // that returns early on a match.
                             rc = LsaGetLogonSessionData(iter, out buffer);
+                            if (rc != 0 || buffer == IntPtr.Zero)
+                            {
+                                iter = new IntPtr(iter.ToInt64() + Marshal.SizeOf(typeof(LUID)));
+                                continue;
+                            }
                             SECURITY_LOGON_SESSION_DATA data = (SECURITY_LOGON_SESSION_DATA)Marshal.PtrToStructure(buffer, typeof(SECURITY_LOGON_SESSION_DATA));
 
                             if (data.PSiD != IntPtr.Zero)
