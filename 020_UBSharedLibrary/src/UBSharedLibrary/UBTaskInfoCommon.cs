@@ -158,8 +158,7 @@ namespace UBSharedLibrary
             state.Configuration.DisabledUsers.Names = disabledUsersNames;
             state.Configuration.UseExcludedComputers = info.UseExcludedComputer;
             state.Configuration.ExcludedComputers.SIDs = info.ExclComps;
-            int index = info.ExclCompsNames.LastIndexOf(";");
-            state.Configuration.ExcludedComputers.Names = info.ExclCompsNames.Substring(index + 1);
+            state.Configuration.ExcludedComputers.Names = info.ExclCompsNames;
             state.Configuration.UseBWLists = this.bUseBWLists;
             state.Configuration.BlackDevices.Clear();
             state.Configuration.WhiteDevices.Clear();
