@@ -132,11 +132,11 @@ namespace WELVEVIK.Reporting
             //saving from last dayStart to currentDateTime
             if (startTime.CompareTo(dateToCalculateTo) < 0)
             {
-                // Covers the remainder when the loop ended before dateToCalculateTo; the value
-                // then overwrites whatever is stored at that key.
+                // Covers the remainder when the loop ended before dateToCalculateTo; it is keyed
+                // at dateToCalculateTo, the end of the span it covers.
                 businessHoursSaved = CalcKilowattsSavedWhenWriteToDict(startTime);
                 session = new PowerSavingSession(computersCount, businessHoursSaved, task.standbyAction);
-                _energySaved.Add(AdjustDate(startTime), session);
+                _energySaved.Add(dateToCalculateTo, session);
                 StaticLogger.WriteInformation("NewSession from " + startTime + " to " + dateToCalculateTo + " with kwSaved=" + session.kilowattSaved);
             }
 
@@ -310,7 +310,9 @@ namespace WELVEVIK.Reporting
                 }
                 else if (!IsBusinessDay(tmpStartTime.DayOfWeek))
                 {
+                    DateTime skippedFrom = tmpStartTime;
                     tmpStartTime = tmpStartTime.Date.AddDays(1);
+                    i += (int)(tmpStartTime - skippedFrom).TotalMinutes - 1;
                     if (tmpStartTime.CompareTo(endDateTime) >= 0)
                     {
 
