@@ -445,8 +445,8 @@ namespace WELVEVIK
                 try
                 {
                     // With the policy file as source, the key is opened for writing so the values
-                    // can be mirrored. If it fails, regKey stays null, and the regKey.GetValue
-                    // call below throws out of this method.
+                    // can be mirrored. If it fails, regKey stays null, and nothing is loaded and
+                    // false is returned, as for the registry source.
                     regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Program.sRootRegKey,
                                                                               Microsoft.Win32.RegistryKeyPermissionCheck.
                                                                                   ReadWriteSubTree);
@@ -454,6 +454,12 @@ namespace WELVEVIK
                 catch (Exception ex)
                 {
                     Trace.TraceWarning(ResourceStrings.GetString(537427313) + ex.ToString());
+                }
+                if (regKey == null)
+                {
+                    regkeyOnly = true;
+                    retVal = false;
+                    Trace.TraceWarning(Program.MethodName() + ResourceStrings.GetString(537427186) + Program.sRootRegKey);
                 }
             }
             else
