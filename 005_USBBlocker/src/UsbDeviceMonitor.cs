@@ -520,9 +520,9 @@ static class UsbDeviceMonitor
 
                 // Prefixes of both the device and a distinct parent are collected, so a hold or
                 // release covers the whole chain.
-                List<string> prefixes = bc.na(device.devInst);
+                List<string> prefixes = DeviceDrives.GetDrivePrefixes(device.devInst);
                if (parent != null && device != parent)
-                    prefixes.AddRange(bc.na(parent.devInst));
+                    prefixes.AddRange(DeviceDrives.GetDrivePrefixes(parent.devInst));
 
                 // A black-list entry always keeps the prefixes held, even if the device was
                 // allowed or white-listed. An allow that came only from the inactive driver does

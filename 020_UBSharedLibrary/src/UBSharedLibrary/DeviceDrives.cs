@@ -9,7 +9,7 @@ namespace UBSharedLibrary
 	/// Drive prefixes ("E:") of the volumes that a device carries, found in the device tree
 	/// (cfgmgr32) and matched with the drive letters' device objects (kernel32).
 	/// </summary>
-	public static class bc
+	public static class DeviceDrives
 	{
 		const int CR_SUCCESS = 0;
 		const int CM_DRP_PHYSICAL_DEVICE_OBJECT_NAME = 0x0F;
@@ -43,7 +43,7 @@ namespace UBSharedLibrary
 		/// The prefixes of the drives whose volumes belong to the device, to its children, or to
 		/// what Windows removes together with them (a disk's volumes).
 		/// </summary>
-		public static List<string> na(int devInst)
+		public static List<string> GetDrivePrefixes(int devInst)
 		{
 			Dictionary<string, string> drives = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 			for (char letter = 'A'; letter <= 'Z'; letter++)
