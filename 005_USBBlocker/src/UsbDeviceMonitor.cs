@@ -582,7 +582,7 @@ static class UsbDeviceMonitor
             {
                 // The audit event is written only when this call approves it for the device's
                 // connect time and instance.
-                if (q.fp(device.connectingTime, device.devInst))
+                if (BlockedConnectionAudit.TryMarkAudited(device.connectingTime, device.devInst))
                 {
                     string deviceName = device.friendlyName;
                     if (string.IsNullOrEmpty(deviceName))

@@ -7,7 +7,7 @@ namespace UBSharedLibrary
 	/// Remembers which connection of a device has been audited as blocked, so a device that stays
 	/// blocked is audited once per connection and not on every pass.
 	/// </summary>
-	public static class q
+	public static class BlockedConnectionAudit
 	{
 		static readonly Dictionary<int, DateTime> audited = new Dictionary<int, DateTime>();
 
@@ -15,7 +15,7 @@ namespace UBSharedLibrary
 		/// True the first time it is asked about this connection (device instance and connecting
 		/// time); false when asked again.
 		/// </summary>
-		public static bool fp(DateTime connectingTime, int devInst)
+		public static bool TryMarkAudited(DateTime connectingTime, int devInst)
 		{
 			lock (audited)
 			{
