@@ -245,7 +245,7 @@ public sealed class PowerActionService
 
         // All three conditions are evaluated before any of them is acted on; any single true value
         // prevents the action.
-        bool bWELVEVIK3 = AccountHelper.ew(
+        bool bWELVEVIK3 = AccountHelper.IsUnlistedUserLoggedOn(
             InterfaceWELVEVIK.welvevikTi.bUseSpecifiedUsers,
             InterfaceWELVEVIK.welvevikTi.specifiedUsers);
         bool bWELVEVIK4 = CheckBusinessHoursCondition();

@@ -240,7 +240,7 @@ static class UsbDeviceMonitor
                 {
                     // The results are OR-ed together, so one listed user among the sessions is
                     // enough to count as a match.
-                    disabledUserMatch |= AccountHelper.ev(traceEnabled, TelraLia.InterfaceUBAgent.ubTi.strDisabledUsers, TelraLia.InterfaceUBAgent.ubTi.strDisabledUsersNames, user.UserSid, user.UserName);
+                    disabledUserMatch |= AccountHelper.IsUserInLists(traceEnabled, TelraLia.InterfaceUBAgent.ubTi.strDisabledUsers, TelraLia.InterfaceUBAgent.ubTi.strDisabledUsersNames, user.UserSid, user.UserName);
 
                 }
             }
@@ -250,7 +250,7 @@ static class UsbDeviceMonitor
                     Trace.WriteLine("checking remote user...");
                 foreach (SessionUser user in remoteUsers)
                 {
-                    disabledUserMatch |= AccountHelper.ev(traceEnabled, TelraLia.InterfaceUBAgent.ubTi.strDisabledUsers, TelraLia.InterfaceUBAgent.ubTi.strDisabledUsersNames, user.UserSid, user.UserName);
+                    disabledUserMatch |= AccountHelper.IsUserInLists(traceEnabled, TelraLia.InterfaceUBAgent.ubTi.strDisabledUsers, TelraLia.InterfaceUBAgent.ubTi.strDisabledUsersNames, user.UserSid, user.UserName);
                 }
             }
         }
@@ -269,7 +269,7 @@ static class UsbDeviceMonitor
                 {
                     // Every user in the group must pass. The loop stops at the first user who is
                     // not allowed, so userAllowed stays false if any session user fails.
-                    userAllowed = AccountHelper.ev(traceEnabled, TelraLia.InterfaceUBAgent.ubTi.strAccessOfUsers, TelraLia.InterfaceUBAgent.ubTi.strAccessOfUsersNames, user.UserSid, user.UserName);
+                    userAllowed = AccountHelper.IsUserInLists(traceEnabled, TelraLia.InterfaceUBAgent.ubTi.strAccessOfUsers, TelraLia.InterfaceUBAgent.ubTi.strAccessOfUsersNames, user.UserSid, user.UserName);
                     if (!userAllowed)
                         break;
 
@@ -286,7 +286,7 @@ static class UsbDeviceMonitor
 
                 foreach (SessionUser user in remoteUsers)
                 {
-                    userAllowed = AccountHelper.ev(traceEnabled, TelraLia.InterfaceUBAgent.ubTi.strAccessOfUsers, TelraLia.InterfaceUBAgent.ubTi.strAccessOfUsersNames, user.UserSid, user.UserName);
+                    userAllowed = AccountHelper.IsUserInLists(traceEnabled, TelraLia.InterfaceUBAgent.ubTi.strAccessOfUsers, TelraLia.InterfaceUBAgent.ubTi.strAccessOfUsersNames, user.UserSid, user.UserName);
                     if (!userAllowed)
                         break;
                 }

@@ -33,7 +33,7 @@ namespace UBSharedLibrary
 		/// <summary>
 		/// True when the user's SID is in the SID list or the user's name is in the name list.
 		/// </summary>
-		public static bool ev(bool trace, string sids, string names, string sid, string name)
+		public static bool IsUserInLists(bool trace, string sids, string names, string sid, string name)
 		{
 			bool found = InList(sids, sid) || InList(names, name);
 			if (trace)
@@ -60,7 +60,7 @@ namespace UBSharedLibrary
 		/// With the user list in use, true when a user logged on to this computer is not in the
 		/// list (the power action then waits); false without the list or without such a user.
 		/// </summary>
-		public static bool ew(bool useSpecified, string users)
+		public static bool IsUnlistedUserLoggedOn(bool useSpecified, string users)
 		{
 			if (!useSpecified)
 				return false;
