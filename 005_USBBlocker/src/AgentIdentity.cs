@@ -18,7 +18,7 @@ internal static class AgentIdentity
     /// <summary>
     /// The agent's folder, ending with a separator.
     /// </summary>
-    public static string lo = AppDomain.CurrentDomain.BaseDirectory;
+    public static string AgentFolder = AppDomain.CurrentDomain.BaseDirectory;
 
     /// <summary>
     /// "[Method] " of the method that called the caller of Tag (none of them is inlined).
@@ -36,7 +36,7 @@ internal static class AgentIdentity
     public static string GetLogPrefix() { return Tag(); }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string lz() { return Tag(); }
+    public static string GetTraceTag() { return Tag(); }
 
     public static string DescribeException(Exception ex)
     {
@@ -47,13 +47,13 @@ internal static class AgentIdentity
     /// The exception with its calling method and, when given, what the caller was doing.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string mb(Exception ex, string info)
+    public static string DescribeCallerException(Exception ex, string info)
     {
         return Tag() + (string.IsNullOrEmpty(info) ? string.Empty : info + Environment.NewLine) + DescribeException(ex);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ma(Exception ex)
+    public static string DescribeCallerException(Exception ex)
     {
         return Tag() + DescribeException(ex);
     }

@@ -29,7 +29,7 @@ public sealed class AgentService : ServiceBase
     const int PowerCheckSeconds = 60;
 
     /// <summary>The file-system filter's configuration (ConfigSerializer XML), beside the agent.</summary>
-    static readonly string FilterConfigurationPath = Path.Combine(AgentIdentity.lo, "FilterConfiguration.xml");
+    static readonly string FilterConfigurationPath = Path.Combine(AgentIdentity.AgentFolder, "FilterConfiguration.xml");
 
     readonly object scanning = new object();
     AuditFilterManager filters;

@@ -37,7 +37,7 @@ public sealed class PowerActionService
         WELVEVIKTaskInfo welveVikState = InterfaceWELVEVIK.welvevikTi;
         PowerSavingState savestate = InterfaceWELVEVIK.stateWELVEVIK;
 
-        Trace.TraceInformation(AgentIdentity.lz() + StringResources.GetString(787206563));
+        Trace.TraceInformation(AgentIdentity.GetTraceTag() + StringResources.GetString(787206563));
         string res = string.Empty;
         PowerEnum powerAction = welveVikState.standbyAction;
 
@@ -95,7 +95,7 @@ public sealed class PowerActionService
             bUpdatesDownloaded = false;
 
             res = ex.Message;
-            Trace.TraceError(AgentIdentity.mb(ex, res));
+            Trace.TraceError(AgentIdentity.DescribeCallerException(ex, res));
         }
 
         if (!bUpdatesDownloaded)
@@ -151,7 +151,7 @@ public sealed class PowerActionService
 
 
         StateOfAgent.sm.Save(StateOfAgent.pathState);
-        Trace.TraceInformation(StringResources.GetString(787206598) + AgentIdentity.lz() + StringResources.GetString(787206187) + Environment.NewLine);
+        Trace.TraceInformation(StringResources.GetString(787206598) + AgentIdentity.GetTraceTag() + StringResources.GetString(787206187) + Environment.NewLine);
 
         return res;
     }
@@ -167,7 +167,7 @@ public sealed class PowerActionService
         #region SetSuspendState external command
         //--- MAIN ACTION
 
-        Trace.TraceInformation(AgentIdentity.lz() + StringResources.GetString(787206563));
+        Trace.TraceInformation(AgentIdentity.GetTraceTag() + StringResources.GetString(787206563));
         Trace.TraceInformation(StringResources.GetString(787206156) + powerAction);
         bool bState = false;
         // Unknown values fall through to the default branch and return false, which the caller
@@ -207,7 +207,7 @@ public sealed class PowerActionService
         }
         Trace.TraceInformation(StringResources.GetString(787206238) + bState);
 
-        Trace.TraceInformation(AgentIdentity.lz() + StringResources.GetString(787206227));
+        Trace.TraceInformation(AgentIdentity.GetTraceTag() + StringResources.GetString(787206227));
 
         return bState;
         #endregion

@@ -129,7 +129,7 @@ internal void CheckPowerState()
                 0,
                 ex.Message);
 
-    Trace.TraceError(AgentIdentity.ma(ex));
+    Trace.TraceError(AgentIdentity.DescribeCallerException(ex));
   }
 }
 
@@ -142,7 +142,7 @@ private void CallHelperProcess()
   WELVEVIKTaskInfo welveVikState = InterfaceWELVEVIK.welvevikTi;
 
   ProcessStarter runner = new ProcessStarter();
-  runner.ProcessPath = AgentIdentity.lo + StringResources.GetString(787215179);
+  runner.ProcessPath = AgentIdentity.AgentFolder + StringResources.GetString(787215179);
   runner.ProcessName = StringResources.GetString(787215279);
   // The action is passed as its integer enum value, followed by the answer-wait and postpone
   // settings.
