@@ -77,8 +77,8 @@ public sealed class PowerActionService
 
             savestate = StateOfAgent.sm.state.WELVEVIKState;
             savestate.Environ.Power.IsCountdown = false;
-            savestate.Environ.Power.PostponeBegin = PostponeWindow.gn.ToString(XSGlobals.sDateFormat);
-            savestate.Environ.Power.PostponeEnd = PostponeWindow.go.ToString(XSGlobals.sDateFormat);
+            savestate.Environ.Power.PostponeBegin = PostponeWindow.Begin.ToString(XSGlobals.sDateFormat);
+            savestate.Environ.Power.PostponeEnd = PostponeWindow.End.ToString(XSGlobals.sDateFormat);
             savestate.Environ.Power.Id = (int)powerAction;
             savestate.Environ.Power.Desc = EnumHelper.GetText(powerAction);
             
@@ -108,8 +108,8 @@ public sealed class PowerActionService
             savestate = StateOfAgent.sm.state.WELVEVIKState;
 
             savestate.Environ.Power.IsCountdown = false;
-            savestate.Environ.Power.PostponeBegin = PostponeWindow.gn.ToString(XSGlobals.sDateFormat);
-            savestate.Environ.Power.PostponeEnd = PostponeWindow.go.ToString(XSGlobals.sDateFormat);
+            savestate.Environ.Power.PostponeBegin = PostponeWindow.Begin.ToString(XSGlobals.sDateFormat);
+            savestate.Environ.Power.PostponeEnd = PostponeWindow.End.ToString(XSGlobals.sDateFormat);
             savestate.Environ.Power.Id = (int)PowerEnum.StandBy;
             savestate.Environ.Power.Desc = EnumHelper.GetText(PowerEnum.StandBy);
 
@@ -266,7 +266,7 @@ public sealed class PowerActionService
         else if (bWELVEVIK5)
         {
             InterfaceWELVEVIK.stateWELVEVIK.Environ.Power.Reason =
-                string.Format(Resources2.GetText19(), PostponeWindow.go.ToString(XSGlobals.sDateFormat));
+                string.Format(Resources2.GetText19(), PostponeWindow.End.ToString(XSGlobals.sDateFormat));
         }
         else if (!bWELVEVIK4)
         {
@@ -296,7 +296,7 @@ public sealed class PowerActionService
 
         DateTime currentDatetime = DateTime.Now;
         // Both ends of the window are inclusive.
-        if (currentDatetime >= PostponeWindow.gn && currentDatetime <= PostponeWindow.go)
+        if (currentDatetime >= PostponeWindow.Begin && currentDatetime <= PostponeWindow.End)
             bCondition = true;
         else
             bCondition = false;

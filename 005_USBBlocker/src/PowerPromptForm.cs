@@ -186,8 +186,8 @@ private void DefaultStateStandBy()
   savestate.Environ.Power.Reason = string.Empty;
   savestate.Environ.Power.IsCountdown = false;
   savestate.Environ.Power.UpdateRunningState = WURunningEnum.Unknown;
-  savestate.Environ.Power.PostponeBegin = PostponeWindow.gn.ToString(XSGlobals.sDateFormat);
-  savestate.Environ.Power.PostponeEnd = PostponeWindow.go.ToString(XSGlobals.sDateFormat);
+  savestate.Environ.Power.PostponeBegin = PostponeWindow.Begin.ToString(XSGlobals.sDateFormat);
+  savestate.Environ.Power.PostponeEnd = PostponeWindow.End.ToString(XSGlobals.sDateFormat);
 
   // -1 marks the update state as unknown until a later step sets it.
   savestate.Environ.WindowsUpdate.Id = -1;

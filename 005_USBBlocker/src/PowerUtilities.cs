@@ -7,12 +7,12 @@ using Microsoft.Win32;
 public enum WakeTimerAction { SetWakeUp, Remove }
 
 /// <summary>
-/// The time span in which the user has postponed the power action (begin gn, end go).
+/// The time span in which the user has postponed the power action (Begin to End).
 /// </summary>
 public static class PostponeWindow
 {
-    public static DateTime gn = DateTime.MinValue;
-    public static DateTime go = DateTime.MinValue;
+    public static DateTime Begin = DateTime.MinValue;
+    public static DateTime End = DateTime.MinValue;
 }
 
 /// <summary>

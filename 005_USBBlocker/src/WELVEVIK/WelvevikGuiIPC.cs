@@ -21,9 +21,9 @@ namespace WELVEVIK
             try
             {
                 DateTime now = DateTime.Now;
-                PostponeWindow.go = now.AddMinutes(minutes);
-                PostponeWindow.gn = now;
-                Trace.TraceInformation("Power action postponed until " + PostponeWindow.go);
+                PostponeWindow.End = now.AddMinutes(minutes);
+                PostponeWindow.Begin = now;
+                Trace.TraceInformation("Power action postponed until " + PostponeWindow.End);
                 return 0;
             }
             catch (Exception e)
