@@ -50,11 +50,11 @@ public sealed class PowerActionService
                 wakeAction = WakeTimerAction.Remove;
             // The wake timer is set or removed on every run before the action, depending on
             // keepRunningIfUpdates.
-            PowerUtilities.ge(wakeAction);
+            PowerUtilities.UpdateWakeTimer(wakeAction);
 
             bool bUpdatesFound = false;
             if (welveVikState.keepRunningIfUpdates)
-                bUpdatesFound = PowerUtilities.gd();
+                bUpdatesFound = PowerUtilities.IsRebootRequired();
 
             // When updates are found the configured action is replaced by Sleep, for example
             // Shutdown becomes Sleep.

@@ -92,7 +92,7 @@ internal void CheckPowerState()
     {
       // When updates are running the countdown is not started; the Reason and update state are
       // recorded instead, and the action is retried on a later check.
-      bUpdatesRunning = PowerUtilities.gb();
+      bUpdatesRunning = PowerUtilities.IsWindowsUpdateRunning();
       Trace.TraceInformation(StringResources.GetString(787215202) + bUpdatesRunning);
 
       if (!bUpdatesRunning)

@@ -35,7 +35,7 @@ public static class PowerUtilities
     /// SetWakeUp sets a timer that wakes the computer from sleep at the start of the next business
     /// hours, so that the updates found can be installed; Remove cancels it.
     /// </summary>
-    public static void ge(WakeTimerAction action)
+    public static void UpdateWakeTimer(WakeTimerAction action)
     {
         if (action == WakeTimerAction.Remove)
         {
@@ -55,7 +55,7 @@ public static class PowerUtilities
     /// <summary>
     /// True when Windows Update has installed updates that wait for a restart.
     /// </summary>
-    public static bool gd()
+    public static bool IsRebootRequired()
     {
         using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\RebootRequired"))
         {
@@ -66,7 +66,7 @@ public static class PowerUtilities
     /// <summary>
     /// True while the Windows Update client runs.
     /// </summary>
-    public static bool gb()
+    public static bool IsWindowsUpdateRunning()
     {
         return Process.GetProcessesByName("wuauclt").Length > 0;
     }
