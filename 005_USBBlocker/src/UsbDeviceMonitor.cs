@@ -311,7 +311,7 @@ static class UsbDeviceMonitor
             Trace.WriteLine("do not restrict");
            if (traceEnabled)
             Trace.WriteLine("    setting block off");
-            TelraLia.InterfaceUBAgent.Driver.hr(true);
+            TelraLia.InterfaceUBAgent.Driver.SetUnrestricted(true);
 
             restrict = false;
         }
@@ -319,7 +319,7 @@ static class UsbDeviceMonitor
         {
             if (traceEnabled)
             Trace.WriteLine("restrict users");
-            TelraLia.InterfaceUBAgent.Driver.hr(false);
+            TelraLia.InterfaceUBAgent.Driver.SetUnrestricted(false);
         }
 
 
@@ -448,7 +448,7 @@ static class UsbDeviceMonitor
                        if (traceEnabled)
                            Trace.WriteLine("storage devices are not counted, so pass .. ");
 
-                        if (!TelraLia.InterfaceUBAgent.Driver.hb())
+                        if (!TelraLia.InterfaceUBAgent.Driver.IsLowLevelDriverActive())
                         {
                            if (traceEnabled)
                              Trace.WriteLine("let the driver work depends on global parameters");
@@ -539,8 +539,8 @@ static class UsbDeviceMonitor
                         if (DeviceArrivalWatcher.GetPrefixes().Contains(prefix))
                             DeviceArrivalWatcher.GetPrefixes().Remove(prefix);
 
-                        TelraLia.InterfaceUBAgent.Driver.hp(prefix);
-                        TelraLia.InterfaceUBAgent.Driver.hm(prefix);
+                        TelraLia.InterfaceUBAgent.Driver.ReleaseBlackListedPrefix(prefix);
+                        TelraLia.InterfaceUBAgent.Driver.ReleasePrefix(prefix);
                     }
                 }
                 else
@@ -555,9 +555,9 @@ static class UsbDeviceMonitor
                         // Black-listed prefixes get the extra driver call before the common hold.
                         if (blackListed)
                         {
-                            TelraLia.InterfaceUBAgent.Driver.hn(prefix);
+                            TelraLia.InterfaceUBAgent.Driver.HoldBlackListedPrefix(prefix);
                         }
-                        TelraLia.InterfaceUBAgent.Driver.ho(prefix);
+                        TelraLia.InterfaceUBAgent.Driver.HoldPrefix(prefix);
 
                     }
                 }

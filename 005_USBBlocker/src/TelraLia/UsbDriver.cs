@@ -27,44 +27,44 @@ namespace TelraLia
         }
 
         /// <summary>True: do not restrict devices.</summary>
-        public void hr(bool unrestricted)
+        public void SetUnrestricted(bool unrestricted)
         {
-            Record("hr " + unrestricted);
+            Record("SetUnrestricted " + unrestricted);
             Unrestricted = unrestricted;
         }
 
         /// <summary>Whether the low-level driver is at work.</summary>
-        public bool hb()
+        public bool IsLowLevelDriverActive()
         {
-            Record("hb");
+            Record("IsLowLevelDriverActive");
             return false;
         }
 
         /// <summary>Holds a drive prefix.</summary>
-        public void ho(string prefix)
+        public void HoldPrefix(string prefix)
         {
-            Record("ho " + prefix);
+            Record("HoldPrefix " + prefix);
             if (!Held.Contains(prefix)) Held.Add(prefix);
         }
 
         /// <summary>Holds a black-listed drive prefix.</summary>
-        public void hn(string prefix)
+        public void HoldBlackListedPrefix(string prefix)
         {
-            Record("hn " + prefix);
+            Record("HoldBlackListedPrefix " + prefix);
             if (!BlackListed.Contains(prefix)) BlackListed.Add(prefix);
         }
 
         /// <summary>Releases a black-listed prefix.</summary>
-        public void hp(string prefix)
+        public void ReleaseBlackListedPrefix(string prefix)
         {
-            Record("hp " + prefix);
+            Record("ReleaseBlackListedPrefix " + prefix);
             BlackListed.Remove(prefix);
         }
 
         /// <summary>Releases a held prefix.</summary>
-        public void hm(string prefix)
+        public void ReleasePrefix(string prefix)
         {
-            Record("hm " + prefix);
+            Record("ReleasePrefix " + prefix);
             Held.Remove(prefix);
         }
     }

@@ -34,7 +34,7 @@ namespace USBBlocker
                     System.Diagnostics.Trace.TraceInformation(StringResources.GetString(787214436));
                     // Runs only after access is granted, so the server is told of the new state.
                     TelraLia.InterfaceUBAgent.OnHeartbeatEvent();
-                    TelraLia.InterfaceUBAgent.Driver.hr(true);
+                    TelraLia.InterfaceUBAgent.Driver.SetUnrestricted(true);
                 }
                 else
                     System.Diagnostics.Trace.TraceInformation(StringResources.GetString(787214421));
