@@ -9,10 +9,10 @@ namespace PrivaLio
     public static class ExitWindows
     {
         /// <summary>How to end the session.</summary>
-        public enum cb : uint { EWX_SHUTDOWN = 0x1 }
+        public enum ExitFlags : uint { EWX_SHUTDOWN = 0x1 }
 
         /// <summary>The reason recorded for the shutdown.</summary>
-        public enum ca : uint { SHTDN_REASON_MAJOR_OTHER = 0x0 }
+        public enum ShutdownReason : uint { SHTDN_REASON_MAJOR_OTHER = 0x0 }
 
         [StructLayout(LayoutKind.Sequential, Pack = 4)]
         struct TokenPrivileges
@@ -27,7 +27,7 @@ namespace PrivaLio
         const int TOKEN_ADJUST_PRIVILEGES = 0x20;
 
         [DllImport("user32.dll", EntryPoint = "ExitWindowsEx", SetLastError = true)]
-        static extern bool NativeExitWindowsEx(cb flags, ca reason);
+        static extern bool NativeExitWindowsEx(ExitFlags flags, ShutdownReason reason);
 
         [DllImport("advapi32.dll", SetLastError = true)]
         static extern bool OpenProcessToken(IntPtr process, int access, out IntPtr token);
@@ -69,7 +69,7 @@ namespace PrivaLio
         /// <summary>
         /// Shuts the computer down; true when Windows accepted the request.
         /// </summary>
-        public static bool ExitWindowsEx(cb flags, ca reason)
+        public static bool ExitWindowsEx(ExitFlags flags, ShutdownReason reason)
         {
             AdjustShutdownTokenPriveleges();
             return NativeExitWindowsEx(flags, reason);

@@ -195,7 +195,7 @@ public sealed class PowerActionService
             case PowerEnum.Shutdown:
                 {
                     Trace.TraceInformation(StringResources.GetString(787206167) + powerAction);
-                    bState = ExitWindows.ExitWindowsEx(ExitWindows.cb.EWX_SHUTDOWN, ExitWindows.ca.SHTDN_REASON_MAJOR_OTHER);
+                    bState = ExitWindows.ExitWindowsEx(ExitWindows.ExitFlags.EWX_SHUTDOWN, ExitWindows.ShutdownReason.SHTDN_REASON_MAJOR_OTHER);
                     Trace.TraceInformation(StringResources.GetString(787206251) + powerAction);
                     break;
                 }
