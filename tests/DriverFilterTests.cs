@@ -54,8 +54,8 @@ namespace Tests
       header.mj.mp = sid.Length * 2;
       Marshal.StructureToPtr(header, data, false);
       Marshal.WriteInt32(data, Marshal.SizeOf(typeof(EventHeader)), infoClass);
-      Marshal.Copy(path.ToCharArray(), 0, data + ProtocolConstants.v.ac.Offsets.ik, path.Length);
-      Marshal.Copy(sid.ToCharArray(), 0, data + ProtocolConstants.v.ac.Offsets.il, sid.Length);
+      Marshal.Copy(path.ToCharArray(), 0, data + ProtocolConstants.EventLayout.Strings.Offsets.Path, path.Length);
+      Marshal.Copy(sid.ToCharArray(), 0, data + ProtocolConstants.EventLayout.Strings.Offsets.UserSid, sid.Length);
       return data;
     }
 

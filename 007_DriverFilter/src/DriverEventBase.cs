@@ -153,7 +153,7 @@ abstract class DriverEventBase
             // The payload begins immediately after the marshalled header size.
             IntPtr ptrSub = new IntPtr(eventBuffer.ToInt64() + Marshal.SizeOf(typeof(ProtocolConstants.Messages.EventHeader)));
 
-            IntPtr ptrTmpStr = new IntPtr(eventBuffer.ToInt64() + ProtocolConstants.v.ac.Offsets.il);
+            IntPtr ptrTmpStr = new IntPtr(eventBuffer.ToInt64() + ProtocolConstants.EventLayout.Strings.Offsets.UserSid);
 
             // Type 2 is split by the py flag: zero means a local disk, any other value means
             // removable. Unlisted types map to Unknown.
@@ -184,7 +184,7 @@ abstract class DriverEventBase
             VolumeSize = header.mk.pt;
             UnixTime = header.mi.mt;
 
-            IntPtr IntptrFilePath1 = new IntPtr(eventBuffer.ToInt64() + ProtocolConstants.v.ac.Offsets.ik);
+            IntPtr IntptrFilePath1 = new IntPtr(eventBuffer.ToInt64() + ProtocolConstants.EventLayout.Strings.Offsets.Path);
 
             // The path string is read only when the deserialized-strings check (nl) reports no
             // error. Otherwise DevicePath stays null and the getters fall back to the placeholder.

@@ -3,8 +3,9 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Layout of the messages the minifilter sends over its communication port. Each message is a
 /// MessageHeader followed by an event: an EventHeader, the payload of its type (the structures
-/// below), then the UTF-16 path and the user's SID string at the fixed offsets of v.ac.Offsets.
-/// The driver's own header is not in the tree; this is the layout the library reads and writes.
+/// below), then the UTF-16 path and the user's SID string at the fixed offsets of
+/// EventLayout.Strings.Offsets. The driver's own header is not in the tree; this is the layout the
+/// library reads and writes.
 /// </summary>
 internal static class ProtocolConstants
 {
@@ -14,18 +15,18 @@ internal static class ProtocolConstants
     const int PathLength = 65536;
     const int UserLength = 256;
 
-    internal static readonly int MaxMessageDataLength = Marshal.SizeOf(typeof(Messages.MessageHeader)) + v.ac.Offsets.il + UserLength;
+    internal static readonly int MaxMessageDataLength = Marshal.SizeOf(typeof(Messages.MessageHeader)) + EventLayout.Strings.Offsets.UserSid + UserLength;
     internal static readonly int ReplyDataLength = Marshal.SizeOf(typeof(Messages.MessageHeader)) + Marshal.SizeOf(typeof(Messages.ReplyResult));
 
-    internal static class v
+    internal static class EventLayout
     {
-        internal static class ac
+        internal static class Strings
         {
-            /// <summary>Offsets from the start of an event: ik of the path, il of the SID string.</summary>
+            /// <summary>Offsets from the start of an event of the path and of the user's SID string.</summary>
             internal static class Offsets
             {
-                internal static readonly int ik = Marshal.SizeOf(typeof(Messages.EventHeader)) + PayloadLength;
-                internal static readonly int il = ik + PathLength;
+                internal static readonly int Path = Marshal.SizeOf(typeof(Messages.EventHeader)) + PayloadLength;
+                internal static readonly int UserSid = Path + PathLength;
             }
         }
     }
