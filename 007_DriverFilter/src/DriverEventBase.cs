@@ -49,103 +49,99 @@ abstract class DriverEventBase
         try
         {
             ProtocolConstants.Messages.EventHeader header = (ProtocolConstants.Messages.EventHeader)Marshal.PtrToStructure(eventBuffer, typeof(ProtocolConstants.Messages.EventHeader));
-            ProcessId = header.mf;
+            ProcessId = header.ProcessId;
             // Interlocked keeps sequence numbers unique when several events are built on different
             // threads at once. The first event gets 1.
             SequenceNumber = System.Threading.Interlocked.Increment(ref GlobalSequence);
-            RequestType = header.mg;
-            SessionId = header.me;
+            RequestType = header.RequestType;
+            SessionId = header.LookupProcessId;
 
             // The integrity flags are only reported when logging is enabled. They do not stop the
             // record from being read.
             if (Logger.aau())
             {
-                if (header.mn.nh != 0)
+                if (header.Checks.ChecksumError != 0)
                 {
-                    String tmpEvent = "tmpEvent";
-                    String description = "Deserialize BaseEvent. Hash checksum error: " + Utilities.qs(header.mn.nh, header.mn.ni);
-                    Logger.aax(tmpEvent, description + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum error: " + Utilities.qs(header.Checks.ChecksumError, header.Checks.ChecksumValue) + FormatStatus());
                 }
 
-                if (header.mn.nj != 0)
+                if (header.Checks.StringsHashError != 0)
                 {
-                    String tmpEvent = "tmpEvent";
-                    String description = "Deserialize BaseEvent. Hash of strings error: " + Utilities.qs(header.mn.nj, header.mn.nk);
-                    Logger.aax(tmpEvent, description + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash of strings error: " + Utilities.qs(header.Checks.StringsHashError, header.Checks.StringsHashValue) + FormatStatus());
                 }
 
-                if (header.mn.nf != 0)
+                if (header.Checks.LastEventHashError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash last event error: " + Utilities.qs(header.mn.nf, header.mn.ng) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash last event error: " + Utilities.qs(header.Checks.LastEventHashError, header.Checks.LastEventHashValue) + FormatStatus());
                 }
 
-                if (header.mn.nl != 0)
+                if (header.Checks.StringsChecksumError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum deserialized strings error: " + Utilities.qs(header.mn.nl, header.mn.nm) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum deserialized strings error: " + Utilities.qs(header.Checks.StringsChecksumError, header.Checks.StringsChecksumValue) + FormatStatus());
                 }
 
-                if (header.mn.nn != 0)
+                if (header.Checks.OtherStringsHashError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash strings xxx error: " + Utilities.qs(header.mn.nn, header.mn.no) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash strings xxx error: " + Utilities.qs(header.Checks.OtherStringsHashError, header.Checks.OtherStringsHashValue) + FormatStatus());
                 }
             }
 
-            AuditWriter.wo(header.mo.nq);
+            AuditWriter.wo(header.Counters.nq);
 
-            AuditWriter.wn(header.mo.np);
-            AuditWriter.wq(header.mo.ns);
-            AuditWriter.wr(header.mo.nt);
-            AuditWriter.wu(header.mo.nw);
-            AuditWriter.wv(header.mo.nx);
-            AuditWriter.ws(header.mo.nu);
-            AuditWriter.wt(header.mo.nv);
-            AuditWriter.wp(header.mo.nr);
+            AuditWriter.wn(header.Counters.np);
+            AuditWriter.wq(header.Counters.ns);
+            AuditWriter.wr(header.Counters.nt);
+            AuditWriter.wu(header.Counters.nw);
+            AuditWriter.wv(header.Counters.nx);
+            AuditWriter.ws(header.Counters.nu);
+            AuditWriter.wt(header.Counters.nv);
+            AuditWriter.wp(header.Counters.nr);
 
-            AuditWriter.wm(header.mo.ny);
-            AuditWriter.wl(header.mo.oa);
-            AuditWriter.wk(header.mo.nz);
-            AuditWriter.wj(header.mo.oc);
-            AuditWriter.wg(header.mo.oe);
-            AuditWriter.wi(header.mo.ob);
-            AuditWriter.wh(header.mo.of);
-            AuditWriter.wf(header.mo.od);
-            AuditWriter.wc(header.mo.oh);
-            AuditWriter.vz(header.mo.og);
-            AuditWriter.we(header.mo.oj);
-            AuditWriter.wd(header.mo.oi);
-            AuditWriter.vx(header.mo.ok);
-            AuditWriter.vy(header.mo.ol);
-            AuditWriter.vb(header.mo.om);
-            AuditWriter.vc(header.mo.oo);
-            AuditWriter.vd(header.mo.op);
-            AuditWriter.ve(header.mo.oq);
-            AuditWriter.vf(header.mo.os);
-            AuditWriter.vg(header.mo.ot);
-            AuditWriter.vh(header.mo.ou);
-            AuditWriter.vi(header.mo.ov);
-            AuditWriter.vj(header.mo.ow);
-            AuditWriter.vk(header.mo.ox);
-            AuditWriter.vl(header.mo.oy);
-            AuditWriter.vm(header.mo.oz);
-            AuditWriter.vn(header.mo.pa);
-            AuditWriter.vo(header.mo.pb);
-            AuditWriter.vp(header.mo.pc);
-            AuditWriter.vq(header.mo.pd);
-            AuditWriter.vr(header.mo.pe);
-            AuditWriter.vs(header.mo.pf);
-            AuditWriter.vt(header.mo.pg);
-            AuditWriter.vu(header.mo.ph);
-            AuditWriter.vv(header.mo.pi);
-            AuditWriter.vw(header.mo.pj);
+            AuditWriter.wm(header.Counters.ny);
+            AuditWriter.wl(header.Counters.oa);
+            AuditWriter.wk(header.Counters.nz);
+            AuditWriter.wj(header.Counters.oc);
+            AuditWriter.wg(header.Counters.oe);
+            AuditWriter.wi(header.Counters.ob);
+            AuditWriter.wh(header.Counters.of);
+            AuditWriter.wf(header.Counters.od);
+            AuditWriter.wc(header.Counters.oh);
+            AuditWriter.vz(header.Counters.og);
+            AuditWriter.we(header.Counters.oj);
+            AuditWriter.wd(header.Counters.oi);
+            AuditWriter.vx(header.Counters.ok);
+            AuditWriter.vy(header.Counters.ol);
+            AuditWriter.vb(header.Counters.om);
+            AuditWriter.vc(header.Counters.oo);
+            AuditWriter.vd(header.Counters.op);
+            AuditWriter.ve(header.Counters.oq);
+            AuditWriter.vf(header.Counters.os);
+            AuditWriter.vg(header.Counters.ot);
+            AuditWriter.vh(header.Counters.ou);
+            AuditWriter.vi(header.Counters.ov);
+            AuditWriter.vj(header.Counters.ow);
+            AuditWriter.vk(header.Counters.ox);
+            AuditWriter.vl(header.Counters.oy);
+            AuditWriter.vm(header.Counters.oz);
+            AuditWriter.vn(header.Counters.pa);
+            AuditWriter.vo(header.Counters.pb);
+            AuditWriter.vp(header.Counters.pc);
+            AuditWriter.vq(header.Counters.pd);
+            AuditWriter.vr(header.Counters.pe);
+            AuditWriter.vs(header.Counters.pf);
+            AuditWriter.vt(header.Counters.pg);
+            AuditWriter.vu(header.Counters.ph);
+            AuditWriter.vv(header.Counters.pi);
+            AuditWriter.vw(header.Counters.pj);
 
-            AuditWriter.ut(header.mo.pk);
-            AuditWriter.uu(header.mo.pl);
-            AuditWriter.uv(header.mo.pm);
-            AuditWriter.uw(header.mo.pn);
-            AuditWriter.ux(header.mo.po);
-            AuditWriter.uy(header.mo.pp);
-            AuditWriter.uz(header.mo.pq);
-            AuditWriter.va(header.mo.pr);
+            AuditWriter.ut(header.Counters.pk);
+            AuditWriter.uu(header.Counters.pl);
+            AuditWriter.uv(header.Counters.pm);
+            AuditWriter.uw(header.Counters.pn);
+            AuditWriter.ux(header.Counters.po);
+            AuditWriter.uy(header.Counters.pp);
+            AuditWriter.uz(header.Counters.pq);
+            AuditWriter.va(header.Counters.pr);
 
             AuditWriter.us(true);
             AuditWriter.uq();
@@ -155,9 +151,9 @@ abstract class DriverEventBase
 
             IntPtr ptrTmpStr = new IntPtr(eventBuffer.ToInt64() + ProtocolConstants.EventLayout.Strings.Offsets.UserSid);
 
-            // Type 2 is split by the py flag: zero means a local disk, any other value means
+            // Type 2 is split by the Removable flag: zero means a local disk, any other value means
             // removable. Unlisted types map to Unknown.
-            switch (header.mh.px)
+            switch (header.Device.Type)
             {
                 case 3:
                     DeviceKind = DeviceType.Network;
@@ -166,7 +162,7 @@ abstract class DriverEventBase
                     DeviceKind = DeviceType.Optical;
                     break;
                 case 2:
-                    if (header.mh.py == 0)
+                    if (header.Device.Removable == 0)
                     {
                         DeviceKind = DeviceType.Local;
                     }
@@ -180,23 +176,23 @@ abstract class DriverEventBase
                     break;
             }
 
-            VolumeFlags = header.mk.ps;
-            VolumeSize = header.mk.pt;
-            UnixTime = header.mi.mt;
+            VolumeFlags = header.Volume.Flags;
+            VolumeSize = header.Volume.Size;
+            UnixTime = header.Time.UnixTime;
 
             IntPtr IntptrFilePath1 = new IntPtr(eventBuffer.ToInt64() + ProtocolConstants.EventLayout.Strings.Offsets.Path);
 
-            // The path string is read only when the deserialized-strings check (nl) reports no
+            // The path string is read only when the deserialized-strings check reports no
             // error. Otherwise DevicePath stays null and the getters fall back to the placeholder.
-            if (header.mn.nl == 0)
+            if (header.Checks.StringsChecksumError == 0)
             {
 
-                // nb is a byte count and the string is UTF-16, so halving it gives characters. For
-                // example, nb = 20 gives 10 characters. A single byte (nb = 1) also rounds to zero
-                // and is skipped.
-                if (header.ml.nb / 2 != 0)
+                // ByteLength is a byte count and the string is UTF-16, so halving it gives
+                // characters. For example, 20 bytes give 10 characters. A single byte also rounds
+                // to zero and is skipped.
+                if (header.Path.ByteLength / 2 != 0)
                 {
-                    DevicePath = Marshal.PtrToStringUni(IntptrFilePath1, header.ml.nb / 2);
+                    DevicePath = Marshal.PtrToStringUni(IntptrFilePath1, header.Path.ByteLength / 2);
 
 
                     // Values of three characters or fewer are left alone, so a root such as "C:\"
@@ -210,9 +206,9 @@ abstract class DriverEventBase
                     // PathLength is the length of the drive prefix within DevicePath. It is kept
                     // only when it fits inside the trimmed string. Otherwise it stays 0, which
                     // GetNormalizedPath treats as unresolvable.
-                    if (header.ml.nc <= DevicePath.Length)
+                    if (header.Path.PrefixLength <= DevicePath.Length)
                     {
-                        PathLength = header.ml.nc;
+                        PathLength = header.Path.PrefixLength;
                     }
 
                 }
@@ -223,36 +219,36 @@ abstract class DriverEventBase
                 {
                     if (RequestType == 1 || RequestType == 15 || RequestType == 14)
                     {
-                        String str = Marshal.PtrToStringUni(IntptrFilePath1, header.ml.nb / 2);
+                        String str = Marshal.PtrToStringUni(IntptrFilePath1, header.Path.ByteLength / 2);
 
-                        Logger.aax("tmpEvent", "Tamper error! FileURL string:" + str + "   URL hash: " + header.ml.nb.ToString(CultureInfo.InvariantCulture) + "   " + FormatStatus());
+                        Logger.aax("tmpEvent", "Tamper error! FileURL string:" + str + "   URL hash: " + header.Path.ByteLength.ToString(CultureInfo.InvariantCulture) + "   " + FormatStatus());
                     }
                 }
 
             }
 
-            if (header.mm.pw != 0)
+            if (header.FileState.ReadOnly != 0)
             {
                 ReadOnlyFlag = true;
             }
 
-            if (header.mm.pu != 0)
+            if (header.FileState.SystemFile != 0)
             {
                 IsSystem = true;
             }
 
-            Attributes = header.mm.pv;
+            Attributes = header.FileState.Attributes;
 
             //prevent from DateTime ex
             try
             {
-                Timestamp = new DateTime(header.mi.mu,
-                              header.mi.mv,
-                              header.mi.mw,
-                              header.mi.mx,
-                              header.mi.my,
-                              header.mi.mz,
-                              header.mi.na);
+                Timestamp = new DateTime(header.Time.Year,
+                              header.Time.Month,
+                              header.Time.Day,
+                              header.Time.Hour,
+                              header.Time.Minute,
+                              header.Time.Second,
+                              header.Time.Millisecond);
             }
             catch (Exception ex)
             {
@@ -270,17 +266,17 @@ abstract class DriverEventBase
                 // 128 characters is 256 bytes of UTF-16. Anything longer is logged, and abj is not
                 // called.
                 int MaxLenAllowed = 128;
-                int currLen = header.mj.mp / 2;
+                int currLen = header.User.SidByteLength / 2;
                 if (currLen > MaxLenAllowed)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Unable to get file path. PathLen is too big: " + (header.mj.mp / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Unable to get file path. PathLen is too big: " + (header.User.SidByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
                 }
                 else
                 {
                     // With a zero length, RawPayload stays null but is still passed to abj.
-                    if (header.mj.mp / 2 != 0)
+                    if (header.User.SidByteLength / 2 != 0)
                     {
-                        RawPayload = Marshal.PtrToStringUni(ptrTmpStr, header.mj.mp / 2);
+                        RawPayload = Marshal.PtrToStringUni(ptrTmpStr, header.User.SidByteLength / 2);
                     }
                     PathResolver.abj(RawPayload);
                 }

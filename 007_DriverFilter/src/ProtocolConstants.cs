@@ -52,66 +52,70 @@ internal static class ProtocolConstants
         [StructLayout(LayoutKind.Sequential)]
         internal struct EventHeader
         {
-            internal int me;    // process looked up for name and image path
-            internal int mf;    // process id reported in records
-            internal int mg;    // request type
-            internal Device mh;
-            internal Time mi;
-            internal User mj;
-            internal Volume mk;
-            internal PathInfo ml;
-            internal FileState mm;
-            internal Checks mn;
-            internal Counters mo;
+            internal int LookupProcessId;   // process looked up for name and image path
+            internal int ProcessId;         // process id reported in records
+            internal int RequestType;
+            internal Device Device;
+            internal Time Time;
+            internal User User;
+            internal Volume Volume;
+            internal PathInfo Path;
+            internal FileState FileState;
+            internal Checks Checks;
+            internal Counters Counters;
         }
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct Device
         {
-            internal int px;    // 2 disk, 3 network, 4 optical
-            internal int py;    // nonzero: removable disk
+            internal int Type;      // 2 disk, 3 network, 4 optical
+            internal int Removable; // nonzero: removable disk
         }
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct Time
         {
-            internal int mt;    // seconds since 1970
-            internal int mu, mv, mw, mx, my, mz, na;    // year, month, day, hour, minute, second, ms
+            internal int UnixTime;  // seconds since 1970
+            internal int Year, Month, Day, Hour, Minute, Second, Millisecond;
         }
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct User
         {
-            internal int mp;    // bytes of the SID string
+            internal int SidByteLength;
         }
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct Volume
         {
-            internal int ps;
-            internal long pt;
+            internal int Flags;
+            internal long Size;
         }
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct PathInfo
         {
-            internal int nb;    // bytes of the path
-            internal int nc;    // characters of its device prefix
+            internal int ByteLength;
+            internal int PrefixLength;  // characters of its device prefix
         }
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct FileState
         {
-            internal int pu;    // system file
-            internal long pv;   // attributes
-            internal int pw;    // read-only
+            internal int SystemFile;
+            internal long Attributes;
+            internal int ReadOnly;
         }
 
         /// <summary>Integrity checks of the driver: an error flag and its value for each.</summary>
         [StructLayout(LayoutKind.Sequential)]
         internal struct Checks
         {
-            internal int nf, ng, nh, ni, nj, nk, nl, nm, nn, no;
+            internal int LastEventHashError, LastEventHashValue;
+            internal int ChecksumError, ChecksumValue;
+            internal int StringsHashError, StringsHashValue;
+            internal int StringsChecksumError, StringsChecksumValue;
+            internal int OtherStringsHashError, OtherStringsHashValue;
         }
 
         /// <summary>The driver's own counters, handed to AuditWriter with each event.</summary>
