@@ -77,13 +77,13 @@ internal static class AuditWriter
     }
 
     /// <summary>Header "^pid.seq#" in each record (DetailedDiagnosticInfoReport).</summary>
-    internal static bool ui()
+    internal static bool IncludeRecordHeader()
     {
         return ConfigValidator.Current.DetailedDiagnosticInfoReport;
     }
 
     /// <summary>An event that a filter did not let into the audit; told in the detailed log.</summary>
-    internal static void uo(int processId, int sequence, int requestType, string reason, string path)
+    internal static void ReportFilteredOut(int processId, int sequence, int requestType, string reason, string path)
     {
         Interlocked.Increment(ref dropped);
         if (Logger.IsLogLevelEnabled())
@@ -91,13 +91,13 @@ internal static class AuditWriter
     }
 
     /// <summary>Marks that the driver's counters have been received.</summary>
-    internal static void us(bool receivedCounters)
+    internal static void SetDriverCountersReceived(bool receivedCounters)
     {
         kernelReceived = receivedCounters;
     }
 
     /// <summary>Reports the counters every ErrorLogKernelDiagnosticInfoInterval seconds while ErrorLogKernelDiagnosticInfo is on.</summary>
-    internal static void uq()
+    internal static void ReportDiagnosticsIfDue()
     {
         FilterConfiguration config = ConfigValidator.Current;
         if (!config.ErrorLogKernelDiagnosticInfo || DateTime.UtcNow - lastReport < TimeSpan.FromSeconds(config.ErrorLogKernelDiagnosticInfoInterval))
@@ -117,60 +117,60 @@ internal static class AuditWriter
         Logger.LogWrite("AuditWriter.WriteDiagnosticInformation(): ", text.ToString());
     }
 
-    // The driver's counters, in the order of their setters.
-    internal static void ut(int value) { kernel[0] = value; }
-    internal static void uu(int value) { kernel[1] = value; }
-    internal static void uv(int value) { kernel[2] = value; }
-    internal static void uw(int value) { kernel[3] = value; }
-    internal static void ux(int value) { kernel[4] = value; }
-    internal static void uy(int value) { kernel[5] = value; }
-    internal static void uz(int value) { kernel[6] = value; }
-    internal static void va(int value) { kernel[7] = value; }
-    internal static void vb(int value) { kernel[8] = value; }
-    internal static void vc(int value) { kernel[9] = value; }
-    internal static void vd(int value) { kernel[10] = value; }
-    internal static void ve(int value) { kernel[11] = value; }
-    internal static void vf(int value) { kernel[12] = value; }
-    internal static void vg(int value) { kernel[13] = value; }
-    internal static void vh(int value) { kernel[14] = value; }
-    internal static void vi(int value) { kernel[15] = value; }
-    internal static void vj(int value) { kernel[16] = value; }
-    internal static void vk(int value) { kernel[17] = value; }
-    internal static void vl(int value) { kernel[18] = value; }
-    internal static void vm(int value) { kernel[19] = value; }
-    internal static void vn(int value) { kernel[20] = value; }
-    internal static void vo(int value) { kernel[21] = value; }
-    internal static void vp(int value) { kernel[22] = value; }
-    internal static void vq(int value) { kernel[23] = value; }
-    internal static void vr(int value) { kernel[24] = value; }
-    internal static void vs(int value) { kernel[25] = value; }
-    internal static void vt(int value) { kernel[26] = value; }
-    internal static void vu(int value) { kernel[27] = value; }
-    internal static void vv(int value) { kernel[28] = value; }
-    internal static void vw(int value) { kernel[29] = value; }
-    internal static void vx(int value) { kernel[30] = value; }
-    internal static void vy(int value) { kernel[31] = value; }
-    internal static void vz(int value) { kernel[32] = value; }
-    internal static void wc(int value) { kernel[33] = value; }
-    internal static void wd(int value) { kernel[34] = value; }
-    internal static void we(int value) { kernel[35] = value; }
-    internal static void wf(int value) { kernel[36] = value; }
-    internal static void wg(int value) { kernel[37] = value; }
-    internal static void wh(int value) { kernel[38] = value; }
-    internal static void wi(int value) { kernel[39] = value; }
-    internal static void wj(int value) { kernel[40] = value; }
-    internal static void wk(int value) { kernel[41] = value; }
-    internal static void wl(int value) { kernel[42] = value; }
-    internal static void wm(int value) { kernel[43] = value; }
-    internal static void wn(int value) { kernel[44] = value; }
-    internal static void wo(int value) { kernel[45] = value; }
-    internal static void wp(int value) { kernel[46] = value; }
-    internal static void wq(int value) { kernel[47] = value; }
-    internal static void wr(int value) { kernel[48] = value; }
-    internal static void ws(int value) { kernel[49] = value; }
-    internal static void wt(int value) { kernel[50] = value; }
-    internal static void wu(int value) { kernel[51] = value; }
-    internal static void wv(int value) { kernel[52] = value; }
+    // The driver's counters, each numbered by its place in the diagnostic report.
+    internal static void SetDriverCounter0(int value) { kernel[0] = value; }
+    internal static void SetDriverCounter1(int value) { kernel[1] = value; }
+    internal static void SetDriverCounter2(int value) { kernel[2] = value; }
+    internal static void SetDriverCounter3(int value) { kernel[3] = value; }
+    internal static void SetDriverCounter4(int value) { kernel[4] = value; }
+    internal static void SetDriverCounter5(int value) { kernel[5] = value; }
+    internal static void SetDriverCounter6(int value) { kernel[6] = value; }
+    internal static void SetDriverCounter7(int value) { kernel[7] = value; }
+    internal static void SetDriverCounter8(int value) { kernel[8] = value; }
+    internal static void SetDriverCounter9(int value) { kernel[9] = value; }
+    internal static void SetDriverCounter10(int value) { kernel[10] = value; }
+    internal static void SetDriverCounter11(int value) { kernel[11] = value; }
+    internal static void SetDriverCounter12(int value) { kernel[12] = value; }
+    internal static void SetDriverCounter13(int value) { kernel[13] = value; }
+    internal static void SetDriverCounter14(int value) { kernel[14] = value; }
+    internal static void SetDriverCounter15(int value) { kernel[15] = value; }
+    internal static void SetDriverCounter16(int value) { kernel[16] = value; }
+    internal static void SetDriverCounter17(int value) { kernel[17] = value; }
+    internal static void SetDriverCounter18(int value) { kernel[18] = value; }
+    internal static void SetDriverCounter19(int value) { kernel[19] = value; }
+    internal static void SetDriverCounter20(int value) { kernel[20] = value; }
+    internal static void SetDriverCounter21(int value) { kernel[21] = value; }
+    internal static void SetDriverCounter22(int value) { kernel[22] = value; }
+    internal static void SetDriverCounter23(int value) { kernel[23] = value; }
+    internal static void SetDriverCounter24(int value) { kernel[24] = value; }
+    internal static void SetDriverCounter25(int value) { kernel[25] = value; }
+    internal static void SetDriverCounter26(int value) { kernel[26] = value; }
+    internal static void SetDriverCounter27(int value) { kernel[27] = value; }
+    internal static void SetDriverCounter28(int value) { kernel[28] = value; }
+    internal static void SetDriverCounter29(int value) { kernel[29] = value; }
+    internal static void SetDriverCounter30(int value) { kernel[30] = value; }
+    internal static void SetDriverCounter31(int value) { kernel[31] = value; }
+    internal static void SetDriverCounter32(int value) { kernel[32] = value; }
+    internal static void SetDriverCounter33(int value) { kernel[33] = value; }
+    internal static void SetDriverCounter34(int value) { kernel[34] = value; }
+    internal static void SetDriverCounter35(int value) { kernel[35] = value; }
+    internal static void SetDriverCounter36(int value) { kernel[36] = value; }
+    internal static void SetDriverCounter37(int value) { kernel[37] = value; }
+    internal static void SetDriverCounter38(int value) { kernel[38] = value; }
+    internal static void SetDriverCounter39(int value) { kernel[39] = value; }
+    internal static void SetDriverCounter40(int value) { kernel[40] = value; }
+    internal static void SetDriverCounter41(int value) { kernel[41] = value; }
+    internal static void SetDriverCounter42(int value) { kernel[42] = value; }
+    internal static void SetDriverCounter43(int value) { kernel[43] = value; }
+    internal static void SetDriverCounter44(int value) { kernel[44] = value; }
+    internal static void SetDriverCounter45(int value) { kernel[45] = value; }
+    internal static void SetDriverCounter46(int value) { kernel[46] = value; }
+    internal static void SetDriverCounter47(int value) { kernel[47] = value; }
+    internal static void SetDriverCounter48(int value) { kernel[48] = value; }
+    internal static void SetDriverCounter49(int value) { kernel[49] = value; }
+    internal static void SetDriverCounter50(int value) { kernel[50] = value; }
+    internal static void SetDriverCounter51(int value) { kernel[51] = value; }
+    internal static void SetDriverCounter52(int value) { kernel[52] = value; }
 }
 
 /// <summary>

@@ -86,65 +86,65 @@ abstract class DriverEventBase
                 }
             }
 
-            AuditWriter.wo(header.Counters.nq);
+            AuditWriter.SetDriverCounter45(header.Counters.nq);
 
-            AuditWriter.wn(header.Counters.np);
-            AuditWriter.wq(header.Counters.ns);
-            AuditWriter.wr(header.Counters.nt);
-            AuditWriter.wu(header.Counters.nw);
-            AuditWriter.wv(header.Counters.nx);
-            AuditWriter.ws(header.Counters.nu);
-            AuditWriter.wt(header.Counters.nv);
-            AuditWriter.wp(header.Counters.nr);
+            AuditWriter.SetDriverCounter44(header.Counters.np);
+            AuditWriter.SetDriverCounter47(header.Counters.ns);
+            AuditWriter.SetDriverCounter48(header.Counters.nt);
+            AuditWriter.SetDriverCounter51(header.Counters.nw);
+            AuditWriter.SetDriverCounter52(header.Counters.nx);
+            AuditWriter.SetDriverCounter49(header.Counters.nu);
+            AuditWriter.SetDriverCounter50(header.Counters.nv);
+            AuditWriter.SetDriverCounter46(header.Counters.nr);
 
-            AuditWriter.wm(header.Counters.ny);
-            AuditWriter.wl(header.Counters.oa);
-            AuditWriter.wk(header.Counters.nz);
-            AuditWriter.wj(header.Counters.oc);
-            AuditWriter.wg(header.Counters.oe);
-            AuditWriter.wi(header.Counters.ob);
-            AuditWriter.wh(header.Counters.of);
-            AuditWriter.wf(header.Counters.od);
-            AuditWriter.wc(header.Counters.oh);
-            AuditWriter.vz(header.Counters.og);
-            AuditWriter.we(header.Counters.oj);
-            AuditWriter.wd(header.Counters.oi);
-            AuditWriter.vx(header.Counters.ok);
-            AuditWriter.vy(header.Counters.ol);
-            AuditWriter.vb(header.Counters.om);
-            AuditWriter.vc(header.Counters.oo);
-            AuditWriter.vd(header.Counters.op);
-            AuditWriter.ve(header.Counters.oq);
-            AuditWriter.vf(header.Counters.os);
-            AuditWriter.vg(header.Counters.ot);
-            AuditWriter.vh(header.Counters.ou);
-            AuditWriter.vi(header.Counters.ov);
-            AuditWriter.vj(header.Counters.ow);
-            AuditWriter.vk(header.Counters.ox);
-            AuditWriter.vl(header.Counters.oy);
-            AuditWriter.vm(header.Counters.oz);
-            AuditWriter.vn(header.Counters.pa);
-            AuditWriter.vo(header.Counters.pb);
-            AuditWriter.vp(header.Counters.pc);
-            AuditWriter.vq(header.Counters.pd);
-            AuditWriter.vr(header.Counters.pe);
-            AuditWriter.vs(header.Counters.pf);
-            AuditWriter.vt(header.Counters.pg);
-            AuditWriter.vu(header.Counters.ph);
-            AuditWriter.vv(header.Counters.pi);
-            AuditWriter.vw(header.Counters.pj);
+            AuditWriter.SetDriverCounter43(header.Counters.ny);
+            AuditWriter.SetDriverCounter42(header.Counters.oa);
+            AuditWriter.SetDriverCounter41(header.Counters.nz);
+            AuditWriter.SetDriverCounter40(header.Counters.oc);
+            AuditWriter.SetDriverCounter37(header.Counters.oe);
+            AuditWriter.SetDriverCounter39(header.Counters.ob);
+            AuditWriter.SetDriverCounter38(header.Counters.of);
+            AuditWriter.SetDriverCounter36(header.Counters.od);
+            AuditWriter.SetDriverCounter33(header.Counters.oh);
+            AuditWriter.SetDriverCounter32(header.Counters.og);
+            AuditWriter.SetDriverCounter35(header.Counters.oj);
+            AuditWriter.SetDriverCounter34(header.Counters.oi);
+            AuditWriter.SetDriverCounter30(header.Counters.ok);
+            AuditWriter.SetDriverCounter31(header.Counters.ol);
+            AuditWriter.SetDriverCounter8(header.Counters.om);
+            AuditWriter.SetDriverCounter9(header.Counters.oo);
+            AuditWriter.SetDriverCounter10(header.Counters.op);
+            AuditWriter.SetDriverCounter11(header.Counters.oq);
+            AuditWriter.SetDriverCounter12(header.Counters.os);
+            AuditWriter.SetDriverCounter13(header.Counters.ot);
+            AuditWriter.SetDriverCounter14(header.Counters.ou);
+            AuditWriter.SetDriverCounter15(header.Counters.ov);
+            AuditWriter.SetDriverCounter16(header.Counters.ow);
+            AuditWriter.SetDriverCounter17(header.Counters.ox);
+            AuditWriter.SetDriverCounter18(header.Counters.oy);
+            AuditWriter.SetDriverCounter19(header.Counters.oz);
+            AuditWriter.SetDriverCounter20(header.Counters.pa);
+            AuditWriter.SetDriverCounter21(header.Counters.pb);
+            AuditWriter.SetDriverCounter22(header.Counters.pc);
+            AuditWriter.SetDriverCounter23(header.Counters.pd);
+            AuditWriter.SetDriverCounter24(header.Counters.pe);
+            AuditWriter.SetDriverCounter25(header.Counters.pf);
+            AuditWriter.SetDriverCounter26(header.Counters.pg);
+            AuditWriter.SetDriverCounter27(header.Counters.ph);
+            AuditWriter.SetDriverCounter28(header.Counters.pi);
+            AuditWriter.SetDriverCounter29(header.Counters.pj);
 
-            AuditWriter.ut(header.Counters.pk);
-            AuditWriter.uu(header.Counters.pl);
-            AuditWriter.uv(header.Counters.pm);
-            AuditWriter.uw(header.Counters.pn);
-            AuditWriter.ux(header.Counters.po);
-            AuditWriter.uy(header.Counters.pp);
-            AuditWriter.uz(header.Counters.pq);
-            AuditWriter.va(header.Counters.pr);
+            AuditWriter.SetDriverCounter0(header.Counters.pk);
+            AuditWriter.SetDriverCounter1(header.Counters.pl);
+            AuditWriter.SetDriverCounter2(header.Counters.pm);
+            AuditWriter.SetDriverCounter3(header.Counters.pn);
+            AuditWriter.SetDriverCounter4(header.Counters.po);
+            AuditWriter.SetDriverCounter5(header.Counters.pp);
+            AuditWriter.SetDriverCounter6(header.Counters.pq);
+            AuditWriter.SetDriverCounter7(header.Counters.pr);
 
-            AuditWriter.us(true);
-            AuditWriter.uq();
+            AuditWriter.SetDriverCountersReceived(true);
+            AuditWriter.ReportDiagnosticsIfDue();
 
             // The payload begins immediately after the marshalled header size.
             IntPtr ptrSub = new IntPtr(eventBuffer.ToInt64() + Marshal.SizeOf(typeof(ProtocolConstants.Messages.EventHeader)));
@@ -537,7 +537,7 @@ abstract class DriverEventBase
 
 
             //Header
-            if (AuditWriter.ui())
+            if (AuditWriter.IncludeRecordHeader())
             {
                 // The process id is written in hex and the sequence number in decimal. For
                 // example, pid 1234 and sequence 7 give "^4D2.7#".

@@ -350,7 +350,7 @@ internal sealed class EventFilter
                 if (!(filter ^ filterRules.AccessMasksInverted))
                 {
                     logEvent = false;
-                    AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310222) + eventRecord.GetPriority().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
+                    AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310222) + eventRecord.GetPriority().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
                     return string.Empty;
                 }
             }
@@ -362,7 +362,7 @@ internal sealed class EventFilter
                     ^ filterRules.DeviceTypesInverted))
                 {
                     logEvent = false;
-                    AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310295) + eventRecord.GetDeviceKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
+                    AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310295) + eventRecord.GetDeviceKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
                     return string.Empty;
                 }
             }
@@ -374,7 +374,7 @@ internal sealed class EventFilter
                 if (eventRecord.GetEventKind() == EventId.Error || eventRecord.GetEventKind() == EventId.InternalSkipNonRW || eventRecord.GetEventKind() == EventId.InternalSkipPreCreate)
                 {
                     logEvent = false;
-                    AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310336) + eventRecord.GetEventKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
+                    AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310336) + eventRecord.GetEventKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
                     return string.Empty;
                 }
                 // A combined read/write event passes the list test if either read or write is
@@ -385,13 +385,13 @@ internal sealed class EventFilter
                         ^ filterRules.EventIdsInverted))
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310336) + eventRecord.GetEventKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310336) + eventRecord.GetEventKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                     else if (compareReadWrite && (filterRules.EventIds.Contains(EventId.WritePassed) ^ filterRules.EventIds.Contains(EventId.ReadPassed)))
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310336) + eventRecord.GetEventKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310336) + eventRecord.GetEventKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -401,7 +401,7 @@ internal sealed class EventFilter
                         ^ filterRules.EventIdsInverted))
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310336) + eventRecord.GetEventKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310336) + eventRecord.GetEventKind().ToString(CultureInfo.InvariantCulture), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -416,7 +416,7 @@ internal sealed class EventFilter
                     if (!FeatureFlags.zy())
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310111) + eventRecord.GetDevicePath() + ResourceStrings.GetString(-1071310143) + eventRecord.GetNormalizedPath(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310111) + eventRecord.GetDevicePath() + ResourceStrings.GetString(-1071310143) + eventRecord.GetNormalizedPath(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -433,7 +433,7 @@ internal sealed class EventFilter
                     if (!(filter ^ filterRules.PathPatternsInverted))
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310111) + eventRecord.GetDevicePath() + ResourceStrings.GetString(-1071310143) + eventRecord.GetNormalizedPath(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310111) + eventRecord.GetDevicePath() + ResourceStrings.GetString(-1071310143) + eventRecord.GetNormalizedPath(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -446,7 +446,7 @@ internal sealed class EventFilter
                     if (!FeatureFlags.zy())
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310117) + eventRecord.GetAccount(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310117) + eventRecord.GetAccount(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -467,7 +467,7 @@ internal sealed class EventFilter
                     if (!(filter ^ filterRules.ImageNamesInverted))
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310117) + eventRecord.GetAccount(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310117) + eventRecord.GetAccount(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -480,7 +480,7 @@ internal sealed class EventFilter
                     if (!FeatureFlags.zy())
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310157) + eventRecord.GetOwner(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310157) + eventRecord.GetOwner(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -496,7 +496,7 @@ internal sealed class EventFilter
                     if (!(filter ^ filterRules.ImagePatternsInverted))
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310157) + eventRecord.GetOwner(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310157) + eventRecord.GetOwner(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -511,7 +511,7 @@ internal sealed class EventFilter
                     if (!FeatureFlags.zy())
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071309975) + eventRecord.GetImagePath(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071309975) + eventRecord.GetImagePath(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -526,7 +526,7 @@ internal sealed class EventFilter
                     if (!(filter ^ filterRules.ProcessNamesInverted))
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071309975) + eventRecord.GetImagePath(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071309975) + eventRecord.GetImagePath(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -538,7 +538,7 @@ internal sealed class EventFilter
                     if (!FeatureFlags.zy())
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310002) + eventRecord.GetUserSid(), eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310002) + eventRecord.GetUserSid(), eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
@@ -553,7 +553,7 @@ internal sealed class EventFilter
                     if (!(filter ^ filterRules.UserSidsInverted))
                     {
                         logEvent = false;
-                        AuditWriter.uo(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310002) + eventRecord.GetUserSid().Value, eventRecord.GetDevicePath());
+                        AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310002) + eventRecord.GetUserSid().Value, eventRecord.GetDevicePath());
                         return string.Empty;
                     }
                 }
