@@ -118,13 +118,21 @@ internal static class ProtocolConstants
             internal int OtherStringsHashError, OtherStringsHashValue;
         }
 
-        /// <summary>The driver's own counters, handed to AuditWriter with each event.</summary>
+        /// <summary>
+        /// The driver's own counters, handed to AuditWriter with each event; each is numbered by its
+        /// place in the diagnostic report.
+        /// </summary>
         [StructLayout(LayoutKind.Sequential)]
         internal struct Counters
         {
-            internal int np, nq, nr, ns, nt, nu, nv, nw, nx, ny, nz;
-            internal int oa, ob, oc, od, oe, of, og, oh, oi, oj, ok, ol, om, oo, op, oq, os, ot, ou, ov, ow, ox, oy, oz;
-            internal int pa, pb, pc, pd, pe, pf, pg, ph, pi, pj, pk, pl, pm, pn, po, pp, pq, pr;
+            internal int Counter44, Counter45, Counter46, Counter47, Counter48, Counter49, Counter50;
+            internal int Counter51, Counter52, Counter43, Counter41, Counter42, Counter39, Counter40;
+            internal int Counter36, Counter37, Counter38, Counter32, Counter33, Counter34, Counter35;
+            internal int Counter30, Counter31, Counter8, Counter9, Counter10, Counter11, Counter12;
+            internal int Counter13, Counter14, Counter15, Counter16, Counter17, Counter18, Counter19;
+            internal int Counter20, Counter21, Counter22, Counter23, Counter24, Counter25, Counter26;
+            internal int Counter27, Counter28, Counter29, Counter0, Counter1, Counter2, Counter3;
+            internal int Counter4, Counter5, Counter6, Counter7;
         }
 
         /// <summary>Payload of an access check: the driver's denial, the access asked for, a buffer size.</summary>
