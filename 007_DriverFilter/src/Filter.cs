@@ -132,17 +132,17 @@ internal sealed class SetInformationRecord : DriverEventBase
     protected override void HandlePayload(nint payload)
     {
         ProtocolConstants.Messages.FileInfoData info = (ProtocolConstants.Messages.FileInfoData)Marshal.PtrToStructure(payload, typeof(ProtocolConstants.Messages.FileInfoData));
-        switch (info.kb)
+        switch (info.InformationClass)
         {
             case 1:
                 EventKind = EventId.SetOtherInformation;
                 break;
             case 2:
                 EventKind = EventId.SetBasicInformation;
-                if (Logger.aau() && info.kh.lb.lc != 0)
-                    Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071311941) + Utilities.qs(info.kh.lb.lc, info.kh.lb.ld));
-                Tags.Add((info.kh.la).ToString(CultureInfo.InvariantCulture));
-                Tags.Add((info.kh.kz).ToString(CultureInfo.InvariantCulture));
+                if (Logger.aau() && info.Basic.IntegrityCheck.Error != 0)
+                    Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071311941) + Utilities.qs(info.Basic.IntegrityCheck.Error, info.Basic.IntegrityCheck.Value));
+                Tags.Add(info.Basic.LastWriteTime.ToString(CultureInfo.InvariantCulture));
+                Tags.Add(info.Basic.CreationTime.ToString(CultureInfo.InvariantCulture));
                 break;
             case 3:
                 EventKind = EventId.SetDispositionInformation;
@@ -156,18 +156,18 @@ internal sealed class SetInformationRecord : DriverEventBase
                 // halved to UTF-16 chars, then capped at 32768 chars so a bad length cannot read
                 // far past the buffer. The cap is logged.
                 nint linkNamePtr = (payload + 12);
-                int linkNameLength = info.ke.ko / 2;
+                int linkNameLength = info.Link.NameByteLength / 2;
                 if (linkNameLength > 32768)
                 {
                     linkNameLength = 32768;
-                    Logger.aax(ResourceStrings.GetString(-1071311820), ResourceStrings.GetString(-1071311648) + (info.ke.ko / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
+                    Logger.aax(ResourceStrings.GetString(-1071311820), ResourceStrings.GetString(-1071311648) + (info.Link.NameByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
                 }
                 string linkName = string.Empty;
                 // A zero length yields an empty tag rather than a call with length 0.
                 if (linkNameLength != 0)
                     linkName = Marshal.PtrToStringUni(linkNamePtr, linkNameLength);
                 Tags.Add(linkName);
-                Tags.Add(info.ke.kn == 0 ? ResourceStrings.GetString(-1071311675) : ResourceStrings.GetString(-1071311667));
+                Tags.Add(info.Link.ReplaceIfExists == 0 ? ResourceStrings.GetString(-1071311675) : ResourceStrings.GetString(-1071311667));
                 break;
             case 6:
                 EventKind = EventId.SetOtherInformation;
@@ -177,17 +177,17 @@ internal sealed class SetInformationRecord : DriverEventBase
                 // Same layout as the link case: the name is at byte 12, the length is in bytes,
                 // and it is capped at 32768 chars.
                 nint newNamePtr = (payload + 12);
-                int newNameLength = info.kc.ks / 2;
+                int newNameLength = info.Rename.NameByteLength / 2;
                 if (newNameLength > 32768)
                 {
                     newNameLength = 32768;
-                    Logger.aax(ResourceStrings.GetString(-1071311820), ResourceStrings.GetString(-1071311648) + (info.kc.ks / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
+                    Logger.aax(ResourceStrings.GetString(-1071311820), ResourceStrings.GetString(-1071311648) + (info.Rename.NameByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
                 }
                 string newName = string.Empty;
                 if (newNameLength != 0)
                     newName = Marshal.PtrToStringUni(newNamePtr, newNameLength);
                 Tags.Add(newName);
-                Tags.Add(info.kc.kr == 0 ? ResourceStrings.GetString(-1071311675) : ResourceStrings.GetString(-1071311667));
+                Tags.Add(info.Rename.ReplaceIfExists == 0 ? ResourceStrings.GetString(-1071311675) : ResourceStrings.GetString(-1071311667));
                 break;
             case 8:
                 EventKind = EventId.SetOtherInformation;

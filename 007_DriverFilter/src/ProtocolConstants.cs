@@ -144,41 +144,41 @@ internal static class ProtocolConstants
             internal int buffer;
         }
 
-        /// <summary>Payload of a set-information request: the class (kb), then its data; a new name follows at byte 12.</summary>
+        /// <summary>Payload of a set-information request: the information class, then its data; a new name follows at byte 12.</summary>
         [StructLayout(LayoutKind.Explicit)]
         internal struct FileInfoData
         {
-            [FieldOffset(0)] internal int kb;
-            [FieldOffset(4)] internal RenameInfo kc;
-            [FieldOffset(4)] internal LinkInfo ke;
-            [FieldOffset(4)] internal BasicInfo kh;
+            [FieldOffset(0)] internal int InformationClass;
+            [FieldOffset(4)] internal RenameInfo Rename;
+            [FieldOffset(4)] internal LinkInfo Link;
+            [FieldOffset(4)] internal BasicInfo Basic;
         }
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct RenameInfo
         {
-            internal int kr;    // replace if exists
-            internal int ks;    // bytes of the new name
+            internal int ReplaceIfExists;
+            internal int NameByteLength;    // of the new name
         }
 
         [StructLayout(LayoutKind.Sequential)]
         internal struct LinkInfo
         {
-            internal int kn;    // replace if exists
-            internal int ko;    // bytes of the link name
+            internal int ReplaceIfExists;
+            internal int NameByteLength;    // of the link name
         }
 
         [StructLayout(LayoutKind.Sequential, Pack = 4)]
         internal struct BasicInfo
         {
-            internal long kz;   // creation time
-            internal long la;   // last write time
-            internal Check lb;
+            internal long CreationTime;
+            internal long LastWriteTime;
+            internal Check IntegrityCheck;
 
             [StructLayout(LayoutKind.Sequential)]
             internal struct Check
             {
-                internal int lc, ld;
+                internal int Error, Value;
             }
         }
 
