@@ -205,17 +205,17 @@ internal sealed class CreateRecord : DriverEventBase
     protected override void HandlePayload(nint payload)
     {
         ProtocolConstants.Messages.CreateData data = (ProtocolConstants.Messages.CreateData)Marshal.PtrToStructure(payload, typeof(ProtocolConstants.Messages.CreateData));
-        if (Logger.aau() && data.lk.ll != 0)
-            Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071307178) + Utilities.qs(data.lk.ll, data.lk.lm));
+        if (Logger.aau() && data.IntegrityCheck.Error != 0)
+            Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071307178) + Utilities.qs(data.IntegrityCheck.Error, data.IntegrityCheck.Value));
 
-        Priority = data.li;
-        // The create disposition is the top byte of data.lh, e.g. 0x02000000 >> 24 = 2. The shift
-        // is arithmetic, so a set sign bit gives a negative value that matches neither case.
-        bool exists = (data.lg != 0) ? true : false;
+        Priority = data.DesiredAccess;
+        // The create disposition is the top byte of data.CreateOptions, e.g. 0x02000000 >> 24 = 2.
+        // The shift is arithmetic, so a set sign bit gives a negative value that matches neither case.
+        bool exists = (data.Exists != 0) ? true : false;
         // The open is recorded before the disposition is examined, so it is cached whether or not
         // the event is reported.
-        OpenRequestCache.RecordOpen(GetDevicePath(), exists, data.lh);
-        int disposition = data.lh >> 24;
+        OpenRequestCache.RecordOpen(GetDevicePath(), exists, data.CreateOptions);
+        int disposition = data.CreateOptions >> 24;
 
         // Default is the internal skip kind. Only opening a missing file (1) or creating over an
         // existing one (2) is reported; every other combination stays skipped and is later dropped
@@ -228,8 +228,8 @@ internal sealed class CreateRecord : DriverEventBase
             if (exists)
                 EventKind = EventId.CreateExisting;
 
-        Tags.Add(data.li.ToString(CultureInfo.InvariantCulture));
-        Tags.Add(data.lj.ToString(CultureInfo.InvariantCulture));
+        Tags.Add(data.DesiredAccess.ToString(CultureInfo.InvariantCulture));
+        Tags.Add(data.ShareAccess.ToString(CultureInfo.InvariantCulture));
     }
 }
 

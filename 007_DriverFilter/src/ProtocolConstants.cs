@@ -186,16 +186,16 @@ internal static class ProtocolConstants
         [StructLayout(LayoutKind.Sequential)]
         internal struct CreateData
         {
-            internal int lg;    // the file exists
-            internal int lh;    // create options; the top byte is the disposition
-            internal int li;    // access asked for
-            internal int lj;    // share access
-            internal Check lk;
+            internal int Exists;
+            internal int CreateOptions;     // the top byte is the disposition
+            internal int DesiredAccess;
+            internal int ShareAccess;
+            internal Check IntegrityCheck;
 
             [StructLayout(LayoutKind.Sequential)]
             internal struct Check
             {
-                internal int ll, lm;
+                internal int Error, Value;
             }
         }
 
