@@ -247,10 +247,10 @@ internal sealed class SecurityRecord : DriverEventBase
         ProtocolConstants.Messages.SecurityData data = (ProtocolConstants.Messages.SecurityData)Marshal.PtrToStructure(payload, typeof(ProtocolConstants.Messages.SecurityData));
         if (Logger.aau())
         {
-            if (data.qb.qf != 0)
-                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.qs(data.qb.qf, data.qb.qg) + FormatStatus());
-            if (data.qb.qh != 0)
-                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.qs(data.qb.qh, data.qb.qi) + FormatStatus());
+            if (data.IntegrityChecks.FirstError != 0)
+                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.qs(data.IntegrityChecks.FirstError, data.IntegrityChecks.FirstValue) + FormatStatus());
+            if (data.IntegrityChecks.SecondError != 0)
+                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.qs(data.IntegrityChecks.SecondError, data.IntegrityChecks.SecondValue) + FormatStatus());
         }
         nint nextBuffer = (payload);
         // The volume descriptor sits at a fixed 65540-byte offset into the payload. The file
@@ -281,7 +281,7 @@ internal sealed class SecurityRecord : DriverEventBase
             Logger.aax(ResourceStrings.GetString(-1071308449), ResourceStrings.GetString(-1071308536) + error.ToString(CultureInfo.InvariantCulture) + FormatStatus());
         }
         if (NativeFilterApi.ConvertSecurityDescriptorToStringSecurityDescriptor(ss_sd_volume, 1,
-            data.qa.qc, ptrStringSd, ptrSize))
+            data.Volume.SecurityInformation, ptrStringSd, ptrSize))
         {
             nint volumeSdBuffer = Marshal.ReadIntPtr(ptrStringSd);
             int volumeSdLength = Marshal.ReadInt32(ptrSize);

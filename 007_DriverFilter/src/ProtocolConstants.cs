@@ -203,19 +203,19 @@ internal static class ProtocolConstants
         [StructLayout(LayoutKind.Sequential)]
         internal struct SecurityData
         {
-            internal Info qa;
-            internal Errors qb;
+            internal Info Volume;
+            internal Errors IntegrityChecks;
 
             [StructLayout(LayoutKind.Sequential)]
             internal struct Info
             {
-                internal int qc;    // security information of the volume descriptor
+                internal int SecurityInformation;   // of the volume descriptor
             }
 
             [StructLayout(LayoutKind.Sequential)]
             internal struct Errors
             {
-                internal int qf, qg, qh, qi;
+                internal int FirstError, FirstValue, SecondError, SecondValue;
             }
         }
     }
