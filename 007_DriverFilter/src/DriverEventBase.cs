@@ -62,27 +62,27 @@ abstract class DriverEventBase
             {
                 if (header.Checks.ChecksumError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum error: " + Utilities.qs(header.Checks.ChecksumError, header.Checks.ChecksumValue) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum error: " + Utilities.FormatCheck(header.Checks.ChecksumError, header.Checks.ChecksumValue) + FormatStatus());
                 }
 
                 if (header.Checks.StringsHashError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash of strings error: " + Utilities.qs(header.Checks.StringsHashError, header.Checks.StringsHashValue) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash of strings error: " + Utilities.FormatCheck(header.Checks.StringsHashError, header.Checks.StringsHashValue) + FormatStatus());
                 }
 
                 if (header.Checks.LastEventHashError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash last event error: " + Utilities.qs(header.Checks.LastEventHashError, header.Checks.LastEventHashValue) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash last event error: " + Utilities.FormatCheck(header.Checks.LastEventHashError, header.Checks.LastEventHashValue) + FormatStatus());
                 }
 
                 if (header.Checks.StringsChecksumError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum deserialized strings error: " + Utilities.qs(header.Checks.StringsChecksumError, header.Checks.StringsChecksumValue) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum deserialized strings error: " + Utilities.FormatCheck(header.Checks.StringsChecksumError, header.Checks.StringsChecksumValue) + FormatStatus());
                 }
 
                 if (header.Checks.OtherStringsHashError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash strings xxx error: " + Utilities.qs(header.Checks.OtherStringsHashError, header.Checks.OtherStringsHashValue) + FormatStatus());
+                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash strings xxx error: " + Utilities.FormatCheck(header.Checks.OtherStringsHashError, header.Checks.OtherStringsHashValue) + FormatStatus());
                 }
             }
 

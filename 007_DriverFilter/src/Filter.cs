@@ -140,7 +140,7 @@ internal sealed class SetInformationRecord : DriverEventBase
             case 2:
                 EventKind = EventId.SetBasicInformation;
                 if (Logger.aau() && info.Basic.IntegrityCheck.Error != 0)
-                    Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071311941) + Utilities.qs(info.Basic.IntegrityCheck.Error, info.Basic.IntegrityCheck.Value));
+                    Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071311941) + Utilities.FormatCheck(info.Basic.IntegrityCheck.Error, info.Basic.IntegrityCheck.Value));
                 Tags.Add(info.Basic.LastWriteTime.ToString(CultureInfo.InvariantCulture));
                 Tags.Add(info.Basic.CreationTime.ToString(CultureInfo.InvariantCulture));
                 break;
@@ -206,7 +206,7 @@ internal sealed class CreateRecord : DriverEventBase
     {
         ProtocolConstants.Messages.CreateData data = (ProtocolConstants.Messages.CreateData)Marshal.PtrToStructure(payload, typeof(ProtocolConstants.Messages.CreateData));
         if (Logger.aau() && data.IntegrityCheck.Error != 0)
-            Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071307178) + Utilities.qs(data.IntegrityCheck.Error, data.IntegrityCheck.Value));
+            Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071307178) + Utilities.FormatCheck(data.IntegrityCheck.Error, data.IntegrityCheck.Value));
 
         Priority = data.DesiredAccess;
         // The create disposition is the top byte of data.CreateOptions, e.g. 0x02000000 >> 24 = 2.
@@ -248,9 +248,9 @@ internal sealed class SecurityRecord : DriverEventBase
         if (Logger.aau())
         {
             if (data.IntegrityChecks.FirstError != 0)
-                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.qs(data.IntegrityChecks.FirstError, data.IntegrityChecks.FirstValue) + FormatStatus());
+                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.FormatCheck(data.IntegrityChecks.FirstError, data.IntegrityChecks.FirstValue) + FormatStatus());
             if (data.IntegrityChecks.SecondError != 0)
-                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.qs(data.IntegrityChecks.SecondError, data.IntegrityChecks.SecondValue) + FormatStatus());
+                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.FormatCheck(data.IntegrityChecks.SecondError, data.IntegrityChecks.SecondValue) + FormatStatus());
         }
         nint nextBuffer = (payload);
         // The volume descriptor sits at a fixed 65540-byte offset into the payload. The file

@@ -69,7 +69,7 @@ internal static class Logger
 internal static class Utilities
 {
     /// <summary>An integrity check's error flag and value, e.g. "1 (0x0000BEEF)".</summary>
-    internal static string qs(int error, int value)
+    internal static string FormatCheck(int error, int value)
     {
         return string.Format(CultureInfo.InvariantCulture, "{0} (0x{1:X8})", error, value);
     }
