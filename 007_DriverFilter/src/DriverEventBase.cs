@@ -58,31 +58,31 @@ abstract class DriverEventBase
 
             // The integrity flags are only reported when logging is enabled. They do not stop the
             // record from being read.
-            if (Logger.aau())
+            if (Logger.IsDriverLogEnabled())
             {
                 if (header.Checks.ChecksumError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum error: " + Utilities.FormatCheck(header.Checks.ChecksumError, header.Checks.ChecksumValue) + FormatStatus());
+                    Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Hash checksum error: " + Utilities.FormatCheck(header.Checks.ChecksumError, header.Checks.ChecksumValue) + FormatStatus());
                 }
 
                 if (header.Checks.StringsHashError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash of strings error: " + Utilities.FormatCheck(header.Checks.StringsHashError, header.Checks.StringsHashValue) + FormatStatus());
+                    Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Hash of strings error: " + Utilities.FormatCheck(header.Checks.StringsHashError, header.Checks.StringsHashValue) + FormatStatus());
                 }
 
                 if (header.Checks.LastEventHashError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash last event error: " + Utilities.FormatCheck(header.Checks.LastEventHashError, header.Checks.LastEventHashValue) + FormatStatus());
+                    Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Hash last event error: " + Utilities.FormatCheck(header.Checks.LastEventHashError, header.Checks.LastEventHashValue) + FormatStatus());
                 }
 
                 if (header.Checks.StringsChecksumError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash checksum deserialized strings error: " + Utilities.FormatCheck(header.Checks.StringsChecksumError, header.Checks.StringsChecksumValue) + FormatStatus());
+                    Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Hash checksum deserialized strings error: " + Utilities.FormatCheck(header.Checks.StringsChecksumError, header.Checks.StringsChecksumValue) + FormatStatus());
                 }
 
                 if (header.Checks.OtherStringsHashError != 0)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Hash strings xxx error: " + Utilities.FormatCheck(header.Checks.OtherStringsHashError, header.Checks.OtherStringsHashValue) + FormatStatus());
+                    Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Hash strings xxx error: " + Utilities.FormatCheck(header.Checks.OtherStringsHashError, header.Checks.OtherStringsHashValue) + FormatStatus());
                 }
             }
 
@@ -215,13 +215,13 @@ abstract class DriverEventBase
             }
             else
             {
-                if (Logger.aau())
+                if (Logger.IsDriverLogEnabled())
                 {
                     if (RequestType == 1 || RequestType == 15 || RequestType == 14)
                     {
                         String str = Marshal.PtrToStringUni(IntptrFilePath1, header.Path.ByteLength / 2);
 
-                        Logger.aax("tmpEvent", "Tamper error! FileURL string:" + str + "   URL hash: " + header.Path.ByteLength.ToString(CultureInfo.InvariantCulture) + "   " + FormatStatus());
+                        Logger.WriteWarning("tmpEvent", "Tamper error! FileURL string:" + str + "   URL hash: " + header.Path.ByteLength.ToString(CultureInfo.InvariantCulture) + "   " + FormatStatus());
                     }
                 }
 
@@ -252,7 +252,7 @@ abstract class DriverEventBase
             }
             catch (Exception ex)
             {
-                Logger.aax("tmpEvent", "Deserialize BaseEvent. Wrong datetime: " + ex.ToString() + FormatStatus());
+                Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Wrong datetime: " + ex.ToString() + FormatStatus());
                 Timestamp = DateTime.Now;
             }
 
@@ -269,7 +269,7 @@ abstract class DriverEventBase
                 int currLen = header.User.SidByteLength / 2;
                 if (currLen > MaxLenAllowed)
                 {
-                    Logger.aax("tmpEvent", "Deserialize BaseEvent. Unable to get file path. PathLen is too big: " + (header.User.SidByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
+                    Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Unable to get file path. PathLen is too big: " + (header.User.SidByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
                 }
                 else
                 {
@@ -283,7 +283,7 @@ abstract class DriverEventBase
             }
             catch (Exception ex)
             {
-                Logger.aax("tmpEvent", "Deserialize BaseEvent. Unable to get file path. Error: " + ex.ToString() + FormatStatus());
+                Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Unable to get file path. Error: " + ex.ToString() + FormatStatus());
             }
 
 
@@ -297,7 +297,7 @@ abstract class DriverEventBase
             }
             catch (Exception ex)
             {
-                Logger.aax("tmpEvent", "Deserialize BaseEvent. Unable to SpecificDeserialize. Error: " + ex.ToString() + FormatStatus());
+                Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. Unable to SpecificDeserialize. Error: " + ex.ToString() + FormatStatus());
 
                 Faulted = true;
             }
@@ -305,7 +305,7 @@ abstract class DriverEventBase
         }
         catch (Exception ex)
         {
-            Logger.aax("tmpEvent", "Deserialize BaseEvent. General error: " + ex.ToString() + FormatStatus());
+            Logger.WriteWarning("tmpEvent", "Deserialize BaseEvent. General error: " + ex.ToString() + FormatStatus());
 
             Faulted = true;
         }
@@ -417,7 +417,7 @@ abstract class DriverEventBase
 
                     if (!string.IsNullOrEmpty(convertError))
                     {
-                        Logger.aax("tmpEvent", "Unable to convert HardDrive " + convertError);
+                        Logger.WriteWarning("tmpEvent", "Unable to convert HardDrive " + convertError);
                         NormalizedPath = "!#GETFROMDISK_PROCESSUNAVAILABLE#!"; //fallback
                     }
                     else
@@ -718,7 +718,7 @@ abstract class DriverEventBase
         }
         catch(Exception ex)
         {
-            Logger.aax("tmpEvent", "Serialize Event. Error:" + ex.ToString() + FormatStatus());
+            Logger.WriteWarning("tmpEvent", "Serialize Event. Error:" + ex.ToString() + FormatStatus());
 
             return string.Empty;
         }

@@ -139,8 +139,8 @@ internal sealed class SetInformationRecord : DriverEventBase
                 break;
             case 2:
                 EventKind = EventId.SetBasicInformation;
-                if (Logger.aau() && info.Basic.IntegrityCheck.Error != 0)
-                    Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071311941) + Utilities.FormatCheck(info.Basic.IntegrityCheck.Error, info.Basic.IntegrityCheck.Value));
+                if (Logger.IsDriverLogEnabled() && info.Basic.IntegrityCheck.Error != 0)
+                    Logger.WriteWarning(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071311941) + Utilities.FormatCheck(info.Basic.IntegrityCheck.Error, info.Basic.IntegrityCheck.Value));
                 Tags.Add(info.Basic.LastWriteTime.ToString(CultureInfo.InvariantCulture));
                 Tags.Add(info.Basic.CreationTime.ToString(CultureInfo.InvariantCulture));
                 break;
@@ -160,7 +160,7 @@ internal sealed class SetInformationRecord : DriverEventBase
                 if (linkNameLength > 32768)
                 {
                     linkNameLength = 32768;
-                    Logger.aax(ResourceStrings.GetString(-1071311820), ResourceStrings.GetString(-1071311648) + (info.Link.NameByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
+                    Logger.WriteWarning(ResourceStrings.GetString(-1071311820), ResourceStrings.GetString(-1071311648) + (info.Link.NameByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
                 }
                 string linkName = string.Empty;
                 // A zero length yields an empty tag rather than a call with length 0.
@@ -181,7 +181,7 @@ internal sealed class SetInformationRecord : DriverEventBase
                 if (newNameLength > 32768)
                 {
                     newNameLength = 32768;
-                    Logger.aax(ResourceStrings.GetString(-1071311820), ResourceStrings.GetString(-1071311648) + (info.Rename.NameByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
+                    Logger.WriteWarning(ResourceStrings.GetString(-1071311820), ResourceStrings.GetString(-1071311648) + (info.Rename.NameByteLength / 2).ToString(CultureInfo.InvariantCulture) + FormatStatus());
                 }
                 string newName = string.Empty;
                 if (newNameLength != 0)
@@ -205,8 +205,8 @@ internal sealed class CreateRecord : DriverEventBase
     protected override void HandlePayload(nint payload)
     {
         ProtocolConstants.Messages.CreateData data = (ProtocolConstants.Messages.CreateData)Marshal.PtrToStructure(payload, typeof(ProtocolConstants.Messages.CreateData));
-        if (Logger.aau() && data.IntegrityCheck.Error != 0)
-            Logger.aax(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071307178) + Utilities.FormatCheck(data.IntegrityCheck.Error, data.IntegrityCheck.Value));
+        if (Logger.IsDriverLogEnabled() && data.IntegrityCheck.Error != 0)
+            Logger.WriteWarning(ResourceStrings.GetString(-1071311792), ResourceStrings.GetString(-1071307178) + Utilities.FormatCheck(data.IntegrityCheck.Error, data.IntegrityCheck.Value));
 
         Priority = data.DesiredAccess;
         // The create disposition is the top byte of data.CreateOptions, e.g. 0x02000000 >> 24 = 2.
@@ -245,12 +245,12 @@ internal sealed class SecurityRecord : DriverEventBase
         string volumeSdString = string.Empty;
         EventKind = EventId.SetSecurity;
         ProtocolConstants.Messages.SecurityData data = (ProtocolConstants.Messages.SecurityData)Marshal.PtrToStructure(payload, typeof(ProtocolConstants.Messages.SecurityData));
-        if (Logger.aau())
+        if (Logger.IsDriverLogEnabled())
         {
             if (data.IntegrityChecks.FirstError != 0)
-                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.FormatCheck(data.IntegrityChecks.FirstError, data.IntegrityChecks.FirstValue) + FormatStatus());
+                Logger.WriteWarning(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.FormatCheck(data.IntegrityChecks.FirstError, data.IntegrityChecks.FirstValue) + FormatStatus());
             if (data.IntegrityChecks.SecondError != 0)
-                Logger.aax(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.FormatCheck(data.IntegrityChecks.SecondError, data.IntegrityChecks.SecondValue) + FormatStatus());
+                Logger.WriteWarning(ResourceStrings.GetString(-1071308634), ResourceStrings.GetString(-1071308655) + Utilities.FormatCheck(data.IntegrityChecks.SecondError, data.IntegrityChecks.SecondValue) + FormatStatus());
         }
         nint nextBuffer = (payload);
         // The volume descriptor sits at a fixed 65540-byte offset into the payload. The file
@@ -278,7 +278,7 @@ internal sealed class SecurityRecord : DriverEventBase
             // The last error is read immediately, before logging can overwrite it. On failure the
             // tag stays empty, so the record still gets two tags.
             int error = Marshal.GetLastWin32Error();
-            Logger.aax(ResourceStrings.GetString(-1071308449), ResourceStrings.GetString(-1071308536) + error.ToString(CultureInfo.InvariantCulture) + FormatStatus());
+            Logger.WriteWarning(ResourceStrings.GetString(-1071308449), ResourceStrings.GetString(-1071308536) + error.ToString(CultureInfo.InvariantCulture) + FormatStatus());
         }
         if (NativeFilterApi.ConvertSecurityDescriptorToStringSecurityDescriptor(ss_sd_volume, 1,
             data.Volume.SecurityInformation, ptrStringSd, ptrSize))
@@ -294,7 +294,7 @@ internal sealed class SecurityRecord : DriverEventBase
         {
             volumeSdString = string.Empty;
             int error = Marshal.GetLastWin32Error();
-            Logger.aax(ResourceStrings.GetString(-1071308449), ResourceStrings.GetString(-1071308378) + error.ToString(CultureInfo.InvariantCulture) + FormatStatus());
+            Logger.WriteWarning(ResourceStrings.GetString(-1071308449), ResourceStrings.GetString(-1071308378) + error.ToString(CultureInfo.InvariantCulture) + FormatStatus());
         }
         // The four out-slots are freed only after both conversions, because each conversion uses
         // its own pair.
@@ -561,7 +561,7 @@ internal sealed class EventFilter
         catch (Exception exception)
         {
             logEvent = false;
-            Logger.aax(ResourceStrings.GetString(-1071310034), ResourceStrings.GetString(-1071312173) + exception.ToString());
+            Logger.WriteWarning(ResourceStrings.GetString(-1071310034), ResourceStrings.GetString(-1071312173) + exception.ToString());
             return ResourceStrings.GetString(-1071312219);
         }
         return string.Empty;

@@ -25,7 +25,7 @@ internal static class Logger
         driverLog = enable;
     }
 
-    internal static bool aau()
+    internal static bool IsDriverLogEnabled()
     {
         return driverLog;
     }
@@ -47,7 +47,7 @@ internal static class Logger
     }
 
     /// <summary>An error met while an event record is read or written.</summary>
-    internal static void aax(string where, string message)
+    internal static void WriteWarning(string where, string message)
     {
         Write(where + ": " + message, EventLogEntryType.Warning);
     }
