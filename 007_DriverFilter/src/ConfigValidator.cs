@@ -74,25 +74,25 @@ internal static class FeatureFlags
     }
 
     /// <summary>Records carry the time in seconds since 1970.</summary>
-    internal static bool zp()
+    internal static bool AuditSeconds1970()
     {
         return Current.AuditSeconds1970Property;
     }
 
     /// <summary>User names are resolved, recorded and filtered on.</summary>
-    internal static bool zr()
+    internal static bool ResolveUserNames()
     {
         return !Current.SkipResolvingUserNames;
     }
 
     /// <summary>Records carry drive-letter paths instead of device paths.</summary>
-    internal static bool zt()
+    internal static bool ConvertFileNames()
     {
         return Current.ConvertFileNames;
     }
 
     /// <summary>Events whose path, process or user could not be read still pass the filters.</summary>
-    internal static bool zy()
+    internal static bool WritePartialRecords()
     {
         return Current.WritePartialRecords;
     }

@@ -558,7 +558,7 @@ abstract class DriverEventBase
                                     Timestamp.Millisecond));
 
 
-            if (FeatureFlags.zp())
+            if (FeatureFlags.AuditSeconds1970())
             {
                 // A zero from the driver is replaced with the current UTC seconds since the epoch.
                 // The value is stored in the field, so later calls reuse it.
@@ -674,7 +674,7 @@ abstract class DriverEventBase
 
             builder.Append(string.Format(CultureInfo.InvariantCulture, "U:{0},", EscapeValue(pptr)));
 
-            if (FeatureFlags.zr())
+            if (FeatureFlags.ResolveUserNames())
             {
                 if (ConfigValidator.qz())
                 {
@@ -702,7 +702,7 @@ abstract class DriverEventBase
             builder.Append(string.Format(CultureInfo.InvariantCulture, "PP:{0},", EscapeValue(deviceCode)));
 
             // A feature flag chooses between the drive-converted path and the raw device path.
-            builder.Append(string.Format(CultureInfo.InvariantCulture, "P:{0},", EscapeValue(FeatureFlags.zt() ? GetNormalizedPath() : GetDevicePath())));
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "P:{0},", EscapeValue(FeatureFlags.ConvertFileNames() ? GetNormalizedPath() : GetDevicePath())));
 
             builder.Append(string.Format(CultureInfo.InvariantCulture, "FP:{0},", IsReadOnly() ? 1 : 0));
 

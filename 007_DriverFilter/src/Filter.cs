@@ -413,7 +413,7 @@ internal sealed class EventFilter
                 // unless the feature flag allows it through.
                 if (string.Compare(eventRecord.GetDevicePath(), ResourceStrings.GetString(-1071312674), StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    if (!FeatureFlags.zy())
+                    if (!FeatureFlags.WritePartialRecords())
                     {
                         logEvent = false;
                         AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310111) + eventRecord.GetDevicePath() + ResourceStrings.GetString(-1071310143) + eventRecord.GetNormalizedPath(), eventRecord.GetDevicePath());
@@ -443,7 +443,7 @@ internal sealed class EventFilter
             {
                 if (string.Compare(eventRecord.GetAccount(), ResourceStrings.GetString(-1071312674), StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    if (!FeatureFlags.zy())
+                    if (!FeatureFlags.WritePartialRecords())
                     {
                         logEvent = false;
                         AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310117) + eventRecord.GetAccount(), eventRecord.GetDevicePath());
@@ -477,7 +477,7 @@ internal sealed class EventFilter
             {
                 if (string.Compare(eventRecord.GetOwner(), ResourceStrings.GetString(-1071312674), StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    if (!FeatureFlags.zy())
+                    if (!FeatureFlags.WritePartialRecords())
                     {
                         logEvent = false;
                         AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310157) + eventRecord.GetOwner(), eventRecord.GetDevicePath());
@@ -504,11 +504,11 @@ internal sealed class EventFilter
 
             // Process-name rules apply only while this feature flag is on; otherwise they are
             // ignored even if configured.
-            if (filterRules.ProcessNames != null && FeatureFlags.zr())
+            if (filterRules.ProcessNames != null && FeatureFlags.ResolveUserNames())
             {
                 if (string.Compare(eventRecord.GetImagePath(), ResourceStrings.GetString(-1071312674), StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    if (!FeatureFlags.zy())
+                    if (!FeatureFlags.WritePartialRecords())
                     {
                         logEvent = false;
                         AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071309975) + eventRecord.GetImagePath(), eventRecord.GetDevicePath());
@@ -535,7 +535,7 @@ internal sealed class EventFilter
             if (filterRules.UserSids != null)
                 if (eventRecord.GetUserSid() == null)
                 {
-                    if (!FeatureFlags.zy())
+                    if (!FeatureFlags.WritePartialRecords())
                     {
                         logEvent = false;
                         AuditWriter.ReportFilteredOut(eventRecord.GetProcessId(), eventRecord.GetSequenceNumber(), eventRecord.GetRequestType(), ResourceStrings.GetString(-1071310002) + eventRecord.GetUserSid(), eventRecord.GetDevicePath());

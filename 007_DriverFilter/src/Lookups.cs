@@ -70,7 +70,7 @@ internal static class PathResolver
     /// <summary>Resolves the account name ahead, when names are resolved.</summary>
     internal static void abj(string sid)
     {
-        if (FeatureFlags.zr())
+        if (FeatureFlags.ResolveUserNames())
             abk(sid);
     }
 
