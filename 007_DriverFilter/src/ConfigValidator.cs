@@ -41,7 +41,7 @@ internal static class ConfigValidator
     }
 
     /// <summary>Records split a user name into name and domain (AuditUserDomainProperty).</summary>
-    internal static bool qz()
+    internal static bool AuditUserDomain()
     {
         return Current.AuditUserDomainProperty;
     }

@@ -676,7 +676,7 @@ abstract class DriverEventBase
 
             if (FeatureFlags.ResolveUserNames())
             {
-                if (ConfigValidator.qz())
+                if (ConfigValidator.AuditUserDomain())
                 {
                     // Only one or two backslash-separated parts are written. A path with three or
                     // more parts adds no T or DEPATH field at all.
