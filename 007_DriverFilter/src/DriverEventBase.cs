@@ -257,7 +257,7 @@ abstract class DriverEventBase
             }
 
             // This must run before GetAccount and GetOwner, which look up by the same SessionId.
-            UserLookup.rm(SessionId);
+            UserLookup.LookUp(SessionId);
 
 
             //prevent from exceptions
@@ -358,7 +358,7 @@ abstract class DriverEventBase
     {
         if (string.IsNullOrEmpty(Account))
         {
-            Account = UserLookup.rn(SessionId);
+            Account = UserLookup.GetFileName(SessionId);
         }
         return Account;
     }
@@ -367,7 +367,7 @@ abstract class DriverEventBase
     {
         if (string.IsNullOrEmpty(Owner))
         {
-            Owner = UserLookup.ro(SessionId);
+            Owner = UserLookup.GetImagePath(SessionId);
         }
         return Owner;
     }

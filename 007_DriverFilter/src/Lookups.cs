@@ -7,14 +7,14 @@ using System.Text;
 
 /// <summary>
 /// Name and image path of the process an event names, cached by process id (ProcessesCacheSize,
-/// ProcessesCacheUpdateInterval). rm looks the process up while it still runs.
+/// ProcessesCacheUpdateInterval). LookUp reads the process while it still runs.
 /// </summary>
 internal static class UserLookup
 {
     static readonly Dictionary<int, string[]> cache = new Dictionary<int, string[]>();
     static DateTime filled = DateTime.UtcNow;
 
-    internal static void rm(int processId)
+    internal static void LookUp(int processId)
     {
         lock (cache)
         {
@@ -39,13 +39,13 @@ internal static class UserLookup
     }
 
     /// <summary>The process's file name, e.g. "notepad.exe".</summary>
-    internal static string rn(int processId)
+    internal static string GetFileName(int processId)
     {
         return Get(processId, 0);
     }
 
     /// <summary>The process's image path.</summary>
-    internal static string ro(int processId)
+    internal static string GetImagePath(int processId)
     {
         return Get(processId, 1);
     }
