@@ -263,8 +263,8 @@ abstract class DriverEventBase
             //prevent from exceptions
             try
             {
-                // 128 characters is 256 bytes of UTF-16. Anything longer is logged, and abj is not
-                // called.
+                // 128 characters is 256 bytes of UTF-16. Anything longer is logged, and
+                // PrefetchAccountName is not called.
                 int MaxLenAllowed = 128;
                 int currLen = header.User.SidByteLength / 2;
                 if (currLen > MaxLenAllowed)
@@ -273,12 +273,12 @@ abstract class DriverEventBase
                 }
                 else
                 {
-                    // With a zero length, RawPayload stays null but is still passed to abj.
+                    // With a zero length, RawPayload stays null but is still passed to PrefetchAccountName.
                     if (header.User.SidByteLength / 2 != 0)
                     {
                         RawPayload = Marshal.PtrToStringUni(ptrTmpStr, header.User.SidByteLength / 2);
                     }
-                    PathResolver.abj(RawPayload);
+                    PathResolver.PrefetchAccountName(RawPayload);
                 }
             }
             catch (Exception ex)
@@ -340,7 +340,7 @@ abstract class DriverEventBase
     {
         if (string.IsNullOrEmpty(ImagePath))
         {
-            ImagePath = PathResolver.abk(RawPayload);
+            ImagePath = PathResolver.GetAccountName(RawPayload);
         }
         return ImagePath;
     }
@@ -349,7 +349,7 @@ abstract class DriverEventBase
     {
         if (UserSid == null)
         {
-            UserSid = PathResolver.abl(RawPayload);
+            UserSid = PathResolver.ParseSid(RawPayload);
         }
         return UserSid;
     }

@@ -68,16 +68,16 @@ internal static class PathResolver
     static DateTime filled = DateTime.UtcNow;
 
     /// <summary>Resolves the account name ahead, when names are resolved.</summary>
-    internal static void abj(string sid)
+    internal static void PrefetchAccountName(string sid)
     {
         if (FeatureFlags.ResolveUserNames())
-            abk(sid);
+            GetAccountName(sid);
     }
 
     /// <summary>The account name, or empty when the SID has none.</summary>
-    internal static string abk(string sid)
+    internal static string GetAccountName(string sid)
     {
-        SecurityIdentifier identifier = abl(sid);
+        SecurityIdentifier identifier = ParseSid(sid);
         if (identifier == null)
             return string.Empty;
         lock (cache)
@@ -100,7 +100,7 @@ internal static class PathResolver
         }
     }
 
-    internal static SecurityIdentifier abl(string sid)
+    internal static SecurityIdentifier ParseSid(string sid)
     {
         try
         {
