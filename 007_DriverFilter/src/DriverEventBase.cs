@@ -661,7 +661,7 @@ abstract class DriverEventBase
             // The numeric value of the enum is written, not its name.
             builder.Append(string.Format(CultureInfo.InvariantCulture, "{0:D},", (short)EventKind));
 
-            builder.Append(string.Format(CultureInfo.InvariantCulture, "p:{0},", EscapeValue(ProcessInfo.aba())));
+            builder.Append(string.Format(CultureInfo.InvariantCulture, "p:{0},", EscapeValue(ProcessInfo.GetMachineName())));
 
             String pptr = "!#GETFROMDISK_PROCESSUNAVAILABLE#!";
 

@@ -116,7 +116,7 @@ internal static class PathResolver
 internal static class ProcessInfo
 {
     /// <summary>The computer the events happen on, for the records' "p:" field.</summary>
-    internal static string aba()
+    internal static string GetMachineName()
     {
         return Environment.MachineName;
     }
