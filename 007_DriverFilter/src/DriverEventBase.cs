@@ -413,7 +413,7 @@ abstract class DriverEventBase
 
                     String hardDriveNew = null;
 
-                    string convertError = PathSplitter.fe(out hardDriveNew, hardDrive);
+                    string convertError = PathSplitter.ConvertDevicePrefix(out hardDriveNew, hardDrive);
 
                     if (!string.IsNullOrEmpty(convertError))
                     {

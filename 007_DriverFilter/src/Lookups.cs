@@ -132,7 +132,7 @@ internal static class PathSplitter
     static DateTime filled = DateTime.UtcNow;
 
     /// <summary>Returns an empty string and the drive ("C:"), or why there is none.</summary>
-    internal static string fe(out string converted, string devicePrefix)
+    internal static string ConvertDevicePrefix(out string converted, string devicePrefix)
     {
         converted = null;
         try
