@@ -54,7 +54,7 @@ namespace Tests
     public void Dispose()
     {
       slapd.Kill();
-      slapd.WaitForExit();
+      slapd.WaitForExit(10000);
       Directory.Delete(folder, true);
       if (Directory.Exists("/" + Name)) Directory.Delete("/" + Name, true);
     }
