@@ -259,6 +259,24 @@ namespace Tests
     }
 
     [Fact]
+    public void Records_with_a_file_ended_between_them_land_in_separate_files()
+    {
+      FilterConfiguration config = Config(new FilterEntry { Actions = new List<FilterType> { FilterType.Deny } });
+      Assert.True(DriverManager.UpdateConfiguration(config));
+      List<string> names = new List<string>();
+      for (int i = 0; i < 20; i++)
+      {
+        Assert.True(Dispatch(QueryEa, Event(2, 1)));
+        names.Add(DriverManager.GetCurrentFileName());
+        Assert.True(DriverManager.ChangeAuditFile());
+      }
+      Assert.Equal(names.Count, Directory.GetFiles(config.AuditPath).Length);
+      DateTime time;
+      Assert.All(names, name => Assert.True(DriverManager.ParseFileName(name, out time)));
+      Assert.Equal(names.OrderBy(name => name, StringComparer.Ordinal), names);
+    }
+
+    [Fact]
     public void An_unknown_message_type_is_the_error_that_stops_the_port()
     {
       MessageHeader header = new MessageHeader { Magic = 666, MessageType = 11 };

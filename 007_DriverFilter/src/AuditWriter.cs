@@ -186,6 +186,7 @@ internal static class AuditRecordStore
     static BinaryWriter file;
     static string fileName = string.Empty;
     static string folder;
+    static DateTime started;
 
     /// <summary>Times the audit file was ended by Stop or ChangeAuditFile.</summary>
     internal static int StopCount;
@@ -236,7 +237,9 @@ internal static class AuditRecordStore
             {
                 Directory.CreateDirectory(config.AuditPath);
                 folder = config.AuditPath;
-                fileName = "FSC-Audit" + DateTime.UtcNow.ToString("yyyy-MM-dd-HH-mm-ss-fff", CultureInfo.InvariantCulture) + ".bin";
+                // A file started within the same millisecond as the last one gets the next millisecond.
+                started = DateTime.UtcNow < started.AddMilliseconds(1) ? started.AddMilliseconds(1) : DateTime.UtcNow;
+                fileName = "FSC-Audit" + started.ToString("yyyy-MM-dd-HH-mm-ss-fff", CultureInfo.InvariantCulture) + ".bin";
                 file = new BinaryWriter(new FileStream(Path.Combine(config.AuditPath, fileName), FileMode.Append, FileAccess.Write, FileShare.Read), Encoding.UTF8);
             }
             file.Write(++lastRecordId);
