@@ -26,37 +26,47 @@ namespace Tests
     }
 
     [Fact]
-    public void Server_sends_a_struct_to_the_client_that_connects()
+    public void Server_sends_a_struct_to_the_client_that_connects_and_ends_the_pipe_when_disposed()
     {
       string name = "suite-" + Guid.NewGuid().ToString("N");
+      int end = 0;
       Task<Notice> client = Task.Run(() =>
       {
         using (NamedPipeClientStream stream = new NamedPipeClientStream(".", name, PipeDirection.In))
         {
           stream.Connect(10000);
-          return Read(stream);
+          Notice notice = Read(stream);
+          end = stream.ReadByte();
+          return notice;
         }
       });
       NamedPipeServer server = new NamedPipeServer(@"\\.\pipe\" + name, 0);
 
       Assert.Equal("", server.InitializationError);
       Assert.Equal("", server.Send(new Notice { Code = 1005, Stamp = 636000000000000000 }));
+      server.Dispose();
+      Assert.True(client.Wait(10000));
+      Assert.Equal(-1, end);
       Notice received = client.Result;
       Assert.Equal(1005, received.Code);
       Assert.Equal(636000000000000000, received.Stamp);
     }
 
     [Fact]
-    public void Client_sends_a_struct_to_the_listening_server()
+    public void Client_sends_a_struct_to_the_listening_server_and_ends_the_pipe_when_disposed()
     {
       string name = "suite-" + Guid.NewGuid().ToString("N");
       using (NamedPipeServerStream stream = new NamedPipeServerStream(name, PipeDirection.In))
       {
-        Task<Notice> server = Task.Run(() => { stream.WaitForConnection(); return Read(stream); });
+        int end = 0;
+        Task<Notice> server = Task.Run(() => { stream.WaitForConnection(); Notice notice = Read(stream); end = stream.ReadByte(); return notice; });
         NamedPipeClient client = new NamedPipeClient(@"\\.\pipe\" + name, 0);
 
         Assert.Equal("", client.InitializationError);
         Assert.Equal("", client.Send(new Notice { Code = 1003, Stamp = -1 }));
+        client.Dispose();
+        Assert.True(server.Wait(10000));
+        Assert.Equal(-1, end);
         Assert.Equal(1003, server.Result.Code);
         Assert.Equal(-1, server.Result.Stamp);
       }

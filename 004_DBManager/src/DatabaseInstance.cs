@@ -794,8 +794,8 @@ namespace DBManager
                     break;
             }
             string value2 = comp.HasBlockedDevice ? "1" : "0";
-            System.Data.SqlClient.SqlConnection obj;
-            System.Threading.Monitor.Enter(obj = this.dbConnection);
+            Type obj;
+            System.Threading.Monitor.Enter(obj = typeof(DatabaseInstance));
             try
             {
                 string commandText = string.Format(ResourceTexts.TertiaryText,
@@ -850,8 +850,8 @@ namespace DBManager
                     break;
             }
             string value2 = comp.HasBlockedDevice ? "1" : "0";
-            System.Data.SqlClient.SqlConnection obj;
-            System.Threading.Monitor.Enter(obj = this.dbConnection);
+            Type obj;
+            System.Threading.Monitor.Enter(obj = typeof(DatabaseInstance));
             try
             {
                 string commandText = string.Format(
@@ -905,8 +905,8 @@ namespace DBManager
                     break;
             }
             string value2 = comp.HasBlockedDevice ? "1" : "0";
-            System.Data.SqlClient.SqlConnection obj;
-            System.Threading.Monitor.Enter(obj = this.dbConnection);
+            Type obj;
+            System.Threading.Monitor.Enter(obj = typeof(DatabaseInstance));
             try
             {
                 string statementFormat = ResourceTexts.PrimaryText;
@@ -962,7 +962,7 @@ namespace DBManager
                 text = text + EncodedStrings.GetString(1307026316) + current.ID.ToString() + EncodedStrings.GetString(1307026335);
             }
             text = text.Remove(text.Length - 2);
-            lock (this.dbConnection)
+            lock (typeof(DatabaseInstance))
             {
                 System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand(
                     string.Format(text, ComposeColumnName()), this.dbConnection);

@@ -53,6 +53,7 @@ internal static class DeviceArrivalWatcher
             try
             {
                 InsertedDrive = watcher.WaitForNextEvent();
+                DoSomething(InsertedDrive);
             }
             catch (ManagementException)
             {
@@ -64,7 +65,6 @@ internal static class DeviceArrivalWatcher
                 //продолжаем работу
                 continue;
             }
-            DoSomething(InsertedDrive);
         }
     }
 

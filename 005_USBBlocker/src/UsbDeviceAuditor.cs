@@ -198,7 +198,7 @@ public static class UsbDeviceAuditor
             maskOnly = true;
 
         // Error, blocked and held together give 1006; error and blocked but not held gives 1011;
-        // information, blocked and held also gives 1011.
+        // information and blocked gives 1005, held or not.
         if (eventType == EventLogEntryType.Error)
         {
             if (maskOnly)
@@ -209,7 +209,7 @@ public static class UsbDeviceAuditor
         else
         {
             if (maskOnly)
-                openEventID = heldForEject ? 1011 : 1005;
+                openEventID = 1005;
             else
                 openEventID = heldForEject ? 1009 : 1007;
         }

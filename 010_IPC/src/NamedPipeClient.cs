@@ -6,7 +6,7 @@ namespace IPC
 	/// <summary>
 	/// Provides access to a named pipe.
 	/// </summary>
-	public sealed class NamedPipeClient
+	public sealed class NamedPipeClient : IDisposable
 	{
 		private IntPtr Pipe = IntPtr.Zero;
 		private int BufferSize = 1024;
@@ -153,7 +153,10 @@ namespace IPC
 			return Error;
 		}
 
-		~NamedPipeClient()
+		/// <summary>
+		/// Releases the pipe now instead of at finalization.
+		/// </summary>
+		public void Dispose()
 		{
 			// Both zero and -1 mean no open handle, so flush and close run only on a real one.
 			if (this.Pipe != IntPtr.Zero && this.Pipe.ToInt64() != -1)
@@ -162,6 +165,12 @@ namespace IPC
 				NamedPipeHelper.CloseHandle(Pipe);
 				Pipe = IntPtr.Zero;
 			}
+			GC.SuppressFinalize(this);
+		}
+
+		~NamedPipeClient()
+		{
+			Dispose();
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace IPC
 	/// <summary>
 	/// Provides access to a named pipe.
 	/// </summary>
-	public sealed class NamedPipeServer
+	public sealed class NamedPipeServer : IDisposable
 	{
 		private IntPtr Pipe = IntPtr.Zero;
 		private int BufferSize = 1024;
@@ -130,7 +130,10 @@ namespace IPC
 			return Error;
 		}
 
-		~NamedPipeServer()
+		/// <summary>
+		/// Releases the pipe now instead of at finalization.
+		/// </summary>
+		public void Dispose()
 		{
 			// Flush before disconnect so the client can read pending data before the server end is
 			// torn down.
@@ -141,6 +144,12 @@ namespace IPC
 				NamedPipeHelper.CloseHandle(Pipe);
 				Pipe = IntPtr.Zero;
 			}
+			GC.SuppressFinalize(this);
+		}
+
+		~NamedPipeServer()
+		{
+			Dispose();
 		}
 	}
 }
